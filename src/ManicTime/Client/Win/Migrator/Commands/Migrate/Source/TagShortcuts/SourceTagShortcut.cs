@@ -1,0 +1,34 @@
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts
+{
+    /// <summary>
+    /// Tag shortcut. Key holds the default char value until it is set.
+    /// </summary>
+    public class SourceTagShortcut
+    {
+        #region SourceTagShortcut
+
+        private string[] _tagGroups;
+        private string _notes;
+        private char _key;
+
+        public string[] TagGroups
+        {
+            get => _tagGroups;
+            set => _tagGroups = value;
+        }
+
+        public string Notes
+        {
+            get => _notes;
+            set => _notes = value;
+        }
+
+        public char Key
+        {
+            get => _key;
+            set => _key = value;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,20 @@
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource
+{
+    /// <summary>
+    /// Settings for a server tag source; only the server identifier is carried.
+    /// </summary>
+    public class SourceServerTagSourceSettings
+    {
+        #region SourceServerTagSourceSettings
+
+        private int _serverId;
+
+        public int ServerId
+        {
+            get => _serverId;
+            set => _serverId = value;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Autofac;
+using Autofac.Builder;
+using Oblatix.ManicTime.Shared.Helpers;
+using Oblatix.ManicTime.Shared.Ioc;
+using Shared.Storage.Sqlite;
+
+namespace ManicTime.Client.Win.Migrator.Infrastructure
+{
+   public class ApplicationConfigurator
+   {
+      private readonly List<Assembly> applicationAssemblies = new List<Assembly>();
+      private readonly Dictionary<object, List<Type>> instancesWithTypes = new Dictionary<object, List<Type>>();
+      private bool isConfigured;
+
+      public ApplicationConfigurator WithAssembly(Assembly assembly)
+      {
+         // Adding an assembly that is already in the list throws.
+         if (applicationAssemblies.Contains(assembly))
+            throw new InvalidOperationException(string.Format("Application is already configured, please add Assemblies and Instances before calling Configure in the ApplicationConfigurator", assembly));
+         applicationAssemblies.Add(assembly);
+         return this;
+      }
+
+      public ApplicationConfigurator WithInstance(object instance)
+      {
+         return WithInstance(instance, instance.GetType());
+      }
+
+      public ApplicationConfigurator WithInstance<TService>(object instance)
+      {
+         return WithInstance(instance, typeof(TService));
+      }
+
+      public ApplicationConfigurator WithInstance(object instance, params Type[] serviceTypes)
+      {
+         if (instance == null)
+            throw new ArgumentException("Instance cannot be null");
+         // Calling this again with the same instance appends its service types to the existing
+         // list instead of replacing them.
+         if (!instancesWithTypes.TryGetValue(instance, out List<Type> output))
+         {
+            output = new List<Type>();
+            instancesWithTypes.Add(instance, output);
+         }
+         output.AddRange(serviceTypes);
+         return this;
+      }
+
+      public IServiceLocator Configure()
+      {
+         // Configure may run only once per configurator; a second call throws.
+         if (isConfigured)
+            throw new InvalidOperationException("Application is already configured. Cannot configure more than once");
+         IContainer container = null;
+         var containerBuilder = new ContainerBuilder();
+         // Each instance is registered once under every service type collected for it, including
+         // duplicates added by repeated calls.
+         instancesWithTypes.Each(x => containerBuilder.RegisterInstance(x.Key).As(x.Value.ToArray()));
+         // The container registers itself through a closure that reads the variable assigned after
+         // Build, so resolving IContainer returns the built container; ExternallyOwned keeps the
+         // container from disposing itself.
+         containerBuilder.Register<IContainer>(context => container).As<IContainer>().ExternallyOwned().SingleInstance();
+         containerBuilder.RegisterType<SqliteDatabaseProvider>().AsSelf().As<ISqliteDatabaseProvider>().SingleInstance();
+         RegisterApplicationAssemblies(containerBuilder);
+         container = containerBuilder.Build();
+
+         isConfigured = true;
+         return new AutofacServiceLocator(container);
+      }
+
+      private void RegisterApplicationAssemblies(ContainerBuilder containerBuilder)
+      {
+         foreach (var applicationAssembly in applicationAssemblies)
+         {
+            // Registers every type in the assembly under its own type.
+            containerBuilder.RegisterAssemblyTypes(applicationAssembly);
+         }
+      }
+   }
+}

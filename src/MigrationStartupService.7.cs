@@ -1,0 +1,5 @@
+using Oblatix.ManicTime.Shared.StartupServices;
+
+internal partial class MigrationStartupService : IStartupService
+{
+}

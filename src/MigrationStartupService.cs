@@ -1,0 +1,138 @@
+using System.Linq;
+using System.Threading;
+using Oblatix.ManicTime.Shared;
+using Oblatix.ManicTime.Shared.AppSettings;
+using Oblatix.ManicTime.Shared.DeviceInformation;
+using Oblatix.ManicTime.Shared.StartupServices;
+using ManicTime.Client.Win.Migrator.Commands.Migrate;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.PinnedTags;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.RecentSearch;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Statistics;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagShortcuts;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
+using Shared.Storage.AppSettings;
+using Shared.Storage.Databases.Sql;
+using Shared.Storage.QuickBooksSettings;
+using Shared.Storage.Sqlite;
+using Shared.Storage.Timelines;
+using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
+using Shared.Storage.Timesheets;
+
+internal partial class
+    MigrationStartupService : IStartupService
+{
+    private readonly TargetCoreDatabase targetCoreDatabase;
+    private readonly IDeviceInfoReader deviceInfoReader;
+    private readonly ISqlDatabase sqlDatabase;
+    private readonly ITimelineService timelineService;
+    private readonly IChangeLogEntityKeyIndexDatabase changeLogKeyIndexDatabase;
+    private readonly GlobalAppSettings globalAppSettings;
+    private readonly ProgressReport progressReport;
+    private readonly StatisticsDatabase statisticsDatabase;
+    private readonly TimesheetDatabase timesheetDatabase;
+    private readonly LastActiveTagDatabase lastActiveTagDatabase;
+    private readonly RecentSearchesDatabase recentSearchesDatabase;
+    private readonly QuickBooksSettingsDatabase quickBooksSettingsDatabase;
+    private readonly SettingsDatabase settingsDatabase;
+    private readonly TagSourceInstanceDatabase tagSourceInstanceDatabase;
+    private readonly TagCombinationListDatabase tagCombinationListDatabase;
+    /// <summary>
+    /// Named Target because the migration context describes where migrated data is written.
+    /// </summary>
+    private readonly MigrationContext Target;
+    private readonly SourceDatabaseReader sourceDatabaseReader;
+
+    /// <summary>
+    /// Percentage threshold kept as a double, so comparisons against computed progress values need
+    /// no integer conversion.
+    /// </summary>
+    private const double percentThreshold = 95d;
+
+    public MigrationStartupService(
+        MigrateConfiguration configuration,
+        SqliteSqlDatabaseProvider sqlDatabaseProvider,
+        TargetCoreDatabase newTargetDatabase,
+        IDeviceInfoReader deviceInfoReader,
+        ITimelineService sourceTimelineService,
+        IChangeLogEntityKeyIndexDatabase entityKeyIndexDatabase,
+        GlobalAppSettings globalAppSettings,
+        ProgressReport progressReport,
+        StatisticsDatabase statisticsDatabase,
+        TimesheetDatabase timesheetDatabase,
+        LastActiveTagDatabase lastActiveTagDatabase,
+        RecentSearchesDatabase recentSearchesDatabase,
+        QuickBooksSettingsDatabase quickBooksSettingsDatabase,
+        SettingsDatabase sourceDatabase,
+        TagSourceInstanceDatabase tagSourceInstanceDatabase,
+        TagCombinationListDatabase tagCombinationListDatabase,
+        MigrationContext migrationContext)
+    {
+        targetCoreDatabase = newTargetDatabase;
+        this.deviceInfoReader = deviceInfoReader;
+        timelineService = sourceTimelineService;
+        changeLogKeyIndexDatabase = entityKeyIndexDatabase;
+        this.globalAppSettings = globalAppSettings;
+        this.progressReport = progressReport;
+        this.statisticsDatabase = statisticsDatabase;
+        this.timesheetDatabase = timesheetDatabase;
+        this.lastActiveTagDatabase = lastActiveTagDatabase;
+        this.recentSearchesDatabase = recentSearchesDatabase;
+        this.quickBooksSettingsDatabase = quickBooksSettingsDatabase;
+        settingsDatabase = sourceDatabase;
+        this.tagSourceInstanceDatabase = tagSourceInstanceDatabase;
+        this.tagCombinationListDatabase = tagCombinationListDatabase;
+        Target = migrationContext;
+
+        // The reader is built from the configured source and data folders when the service is
+        // constructed, so those folders are fixed for the life of this service.
+        sourceDatabaseReader = SourceDatabaseReader.Instantiate(configuration.SourceFolder, configuration.DataFolder);
+
+        // The SQL database path comes from a global setting resolved against the data folder, read
+        // from one snapshot taken at construction time; later changes to that setting do not
+        // affect this instance.
+        sqlDatabase =
+            sqlDatabaseProvider.Instantiate(
+                DatabasePath.Resolve(
+                    globalAppSettings.GetSnapshot().Get<string>(StringTable.Get(20442)),
+                    configuration.DataFolder));
+    }
+
+    /// <summary>
+    /// Replaces the caller's settings value only when the source has at least one tag shortcut, so
+    /// an empty source leaves existing shortcut settings untouched. The parameter is passed by ref
+    /// because Set returns a new settings value rather than changing the one held by the caller.
+    /// </summary>
+    private void ApplyTagShortcuts(ref DynamicSettings dynamicSettings, CancellationToken cancellationToken)
+    {
+        using (ActivityScope.Start(StringTable.Get(20416), null))
+        {
+            var tagShortcuts = sourceDatabaseReader.ReadTagShortcuts(cancellationToken);
+            if (tagShortcuts.Any())
+            {
+                dynamicSettings = dynamicSettings.Set(StringTable.Get(20465), tagShortcuts);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Same pattern as ApplyTagShortcuts: the caller's settings reference is swapped for the value
+    /// returned by Set, and the work is wrapped in its own activity scope.
+    /// </summary>
+    private void ApplyPinnedTags(ref DynamicSettings dynamicSettings, CancellationToken cancellationToken)
+    {
+        using (ActivityScope.Start(StringTable.Get(20378), null))
+        {
+            var pinnedTags = sourceDatabaseReader.ReadPinnedTags(cancellationToken);
+            // Unlike tag shortcuts, pinned tags are written whenever the reader returns a non-null
+            // result, so an empty collection still overwrites whatever pinned-tag setting was
+            // there before.
+            if (pinnedTags != null)
+            {
+                dynamicSettings = dynamicSettings.Set(StringTable.Get(20365), pinnedTags);
+            }
+        }
+    }
+}
