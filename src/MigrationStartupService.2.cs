@@ -5,18 +5,15 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using ManicTime.Client.Win.Migrator.Commands.Migrate;
-using ManicTime.Client.Win.Migrator.Commands.Migrate.LimitedTimelines;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag;
-using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Calendar;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Planner;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Server;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
 using Oblatix.ManicTime.Shared;
 using Oblatix.ManicTime.Shared.StartupServices;
 using Shared.Storage;
-using Shared.Storage.Regional;
 using Shared.Storage.Timelines;
 using Shared.Storage.Timelines.ChangeLogs;
 using Shared.Storage.Timelines.ChangeLogs.Schema;
@@ -79,12 +76,12 @@ partial class MigrationStartupService : IStartupService
     {
       if (string.Equals(sourceLogId, ChangeLogSchemas.Document.TimelineType.Key))
       {
-        var supportedKeys = new[] {DocumentFolderKeys.WebSites.KeyHash, DocumentFolderKeys.Files.KeyHash};
+        var supportedKeys = new[] {DocumentFolderKeys.GetKeyHashFromKey(DocumentFolderKeys.WebSites), DocumentFolderKeys.GetKeyHashFromKey(DocumentFolderKeys.Files)};
         var foldersById = sourceDatabaseReader.GetSourceFolders(supportedKeys, cancellationToken).ToDictionary(f => f.FolderId);
 
         // Every supported key must have a source folder, otherwise the whole log is rejected
         // before any change is built.
-        var unsupportedKeys = supportedKeys.Where(key => foldersById.Values.All(f => f.KeyHash != key)).Select(DocumentFolderKeys.GetDisplayKeyFromKeyHash).ToArray();
+        var unsupportedKeys = supportedKeys.Where(key => foldersById.Values.All(f => f.Key != key)).Select(DocumentFolderKeys.GetDisplayKeyFromKeyHash).ToArray();
         if (unsupportedKeys.Any())
           throw new PlannerMigrationException("Unsupported documents! Keys: " + string.Join(", ", unsupportedKeys) + ". No change log rows are added!");
 
@@ -93,7 +90,7 @@ partial class MigrationStartupService : IStartupService
         var documentIndex = 0;
         // Folders are visited in supportedKeys order, so web sites come before files regardless of
         // source order.
-        foreach (var folder in supportedKeys.Select(key => foldersById.Values.First(f => f.KeyHash == key)))
+        foreach (var folder in supportedKeys.Select(key => foldersById.Values.First(f => f.Key == key)))
         {
           // randomSequence and documentIndex are passed by ref so the sequence and index carry
           // over from one folder to the next.
@@ -107,16 +104,16 @@ partial class MigrationStartupService : IStartupService
       {
         var supportedKeys = new[]
         {
-          ComputerUsageKeys.Active.KeyHash,
-          ComputerUsageKeys.Away.KeyHash,
-          ComputerUsageKeys.SessionLocked.KeyHash,
-          ComputerUsageKeys.PowerOff.KeyHash
+          ComputerUsageKeys.GetKeyHashFromKey(ComputerUsageKeys.Active),
+          ComputerUsageKeys.GetKeyHashFromKey(ComputerUsageKeys.Away),
+          ComputerUsageKeys.GetKeyHashFromKey(ComputerUsageKeys.SessionLocked),
+          ComputerUsageKeys.GetKeyHashFromKey(ComputerUsageKeys.PowerOff)
         };
         // Each of the four usage keys must map to a source group or the migration stops with the
         // listed display keys.
         var groupsById = sourceDatabaseReader.GetSourceGroups(supportedKeys, cancellationToken).ToDictionary(g => g.GroupId);
 
-        var unsupportedKeys = supportedKeys.Where(key => groupsById.Values.All(g => g.KeyHash != key)).Select(ComputerUsageKeys.GetDisplayKeyFromKeyHash).ToArray();
+        var unsupportedKeys = supportedKeys.Where(key => groupsById.Values.All(g => g.Key != key)).Select(ComputerUsageKeys.GetDisplayKeyFromKeyHash).ToArray();
         if (unsupportedKeys.Any())
           throw new PlannerMigrationException("Unsupported groups! Keys: " + string.Join(", ", unsupportedKeys) + ". No change log rows are added!");
 
@@ -127,8 +124,8 @@ partial class MigrationStartupService : IStartupService
         // Only group instance ids that already have a target log index are looked up, so groups
         // pointing at unmapped logs get no folder.
         var folderIds = groupsById.Values
-          .Where(g => g.InstanceId.HasValue)
-          .Select(g => g.InstanceId.Value)
+          .Where(g => g.FolderId.HasValue)
+          .Select(g => g.FolderId.Value)
           .Distinct()
           .Where(id => targetLogIndexes.ContainsKey(id))
           .ToArray();
@@ -137,13 +134,13 @@ partial class MigrationStartupService : IStartupService
         // Skips the folder query when there is nothing to fetch; allFolders then stays empty.
         if (folderIds.Any())
         {
-          allFolders.AddRange(sourceDatabaseReader.GetSourceFolders(folderIds, cancellationToken)
+          allFolders.AddRange(sourceDatabaseReader.ReadFolders(folderIds, cancellationToken)
             .ToDictionary(f => f.FolderId));
         }
 
-        foreach (var group in supportedKeys.Select(key => groupsById.Values.First(g => g.KeyHash == key)))
+        foreach (var group in supportedKeys.Select(key => groupsById.Values.First(g => g.Key == key)))
         {
-          AddGroupChanges(sourceLogId, sourceSchema, group.GroupId, targetLogIndexes, targetSettingIndexes, targetMetadataIndexes, groupsById, allFolders, targetChanges, targetSchemaIndexes, ref randomSequence, ref randomSequenceGroupIndex);
+          TryAddGroup(sourceLogId, sourceSchema, group.GroupId, targetLogIndexes, targetSettingIndexes, targetMetadataIndexes, groupsById, allFolders, targetChanges, targetSchemaIndexes, ref randomSequence, ref randomSequenceGroupIndex);
         }
 
         return targetChanges.ToArray();
@@ -157,9 +154,9 @@ partial class MigrationStartupService : IStartupService
   {
     using (TimeLogger.Create("Getting all source tags."))
     {
-      var allSourceFolders = sourceDatabaseReader.GetSourceFolders(sourceTagId, cancellationToken).ToArray();
+      var allSourceFolders = sourceDatabaseReader.ReadFolders(sourceTagId, cancellationToken).ToArray();
       var folderIds = allSourceFolders
-        .Select(f => f.InstanceId)
+        .Select(f => f.Color)
         .Distinct()
         .Where(id => mapping.ContainsKey(id))
         .ToArray();
@@ -173,7 +170,7 @@ partial class MigrationStartupService : IStartupService
       {
         // Only folders whose InstanceId is mapped are offered as lookup entries, although every
         // source folder is attempted.
-        TryAddFolder(sourceLogId, sourceFolder.FolderId, mapping, allSourceFolders.Where(f => folderIds.Contains(f.InstanceId)).ToDictionary(f => f.FolderId), result, ref randomSequence, ref randomSequenceGroupIndex);
+        TryAddFolder(sourceLogId, sourceFolder.FolderId, mapping, allSourceFolders.Where(f => folderIds.Contains(f.Color)).ToDictionary(f => f.FolderId), result, ref randomSequence, ref randomSequenceGroupIndex);
       }
 
       return result.ToArray();

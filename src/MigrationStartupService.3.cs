@@ -43,7 +43,7 @@ internal partial class MigrationStartupService : IStartupService
 
         if (activityGroupIds.Any())
         {
-            sourceDatabaseReader.ReadGroupLists(activityGroupIds, cancellationToken).Each(x => groupLists[x.GroupId] = x);
+            sourceDatabaseReader.ReadGroupLists(activityGroupIds, cancellationToken).Each(x => groupLists[x.GroupListId] = x);
 
             var unreadActivityGroupIds = activityGroupIds.Where(activityGroupId => groupLists.ContainsKey(activityGroupId) == false).ToArray();
             if (unreadActivityGroupIds.Any())
@@ -81,7 +81,7 @@ internal partial class MigrationStartupService : IStartupService
         // Folder ids of zero or less are treated as no folder and are never read.
         var groupFolderIds = groups.Values
             .Where(x => x.FolderId > 0)
-            .Select(x => x.FolderId)
+            .Select(x => x.FolderId.Value)
             .Distinct()
             .Where(x => folderIdMap.ContainsKey(x) == false)
             .ToArray();
@@ -224,8 +224,8 @@ internal partial class MigrationStartupService : IStartupService
             var existingGroupListId = groupListKeys[groupListKey];
             // Removing the entry makes later activities with the same list take the groupListIdMap
             // path instead of emitting it again.
-            groupLists.Remove(groupList.GroupId);
-            groupListIdMap[groupList.GroupId] = existingGroupListId;
+            groupLists.Remove(groupList.GroupListId);
+            groupListIdMap[groupList.GroupListId] = existingGroupListId;
             return true;
         }
 
@@ -233,8 +233,8 @@ internal partial class MigrationStartupService : IStartupService
         var change = CreateChange(randomSequence, EntityTypes.GroupList, ++revision, groupListValues);
         changes.Add(change);
         groupListKeys[groupListKey] = change.EntityId;
-        groupListIdMap[groupList.GroupId] = change.EntityId;
-        groupLists.Remove(groupList.GroupId);
+        groupListIdMap[groupList.GroupListId] = change.EntityId;
+        groupLists.Remove(groupList.GroupListId);
 
         return true;
     }
@@ -268,7 +268,7 @@ internal partial class MigrationStartupService : IStartupService
     /// Timelines are processed by type first, then by id within each type, giving a stable order.
     /// </summary>
     private static IEnumerable<SourceTimeline> OrderTimelines(IEnumerable<SourceTimeline> sourceTimelines) =>
-        sourceTimelines.OrderBy(x => (int)x.Type).ThenBy(x => x.Id);
+        sourceTimelines.OrderBy(x => (int)x.Type).ThenBy(x => x.TimelineId);
 
     public static EntityKeyItem CreateEntityKey(Change change, ChangeLogSchema schema)
     {

@@ -1,6 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
-using Finkit.ManicTime.Shared.StartupServices;
+using Oblatix.ManicTime.Shared.StartupServices;
 using ManicTime.Client.Win.Migrator.Commands.Migrate;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Statistics;
@@ -32,7 +32,7 @@ internal partial class MigrationStartupService : IStartupService
                 sourceDatabaseReader.GetStatisticsGroups(cancellationToken);
             foreach (var statisticsGroup in statisticsGroups)
             {
-                await statisticsDatabase.InsertAsync(statisticsGroup, cancellationToken)
+                await statisticsDatabase.SaveAsync(statisticsGroup, cancellationToken)
                                         .ConfigureAwait(false);
             }
         }
@@ -45,7 +45,7 @@ internal partial class MigrationStartupService : IStartupService
         {
             Log.Log("Getting Source Timesheets");
             Timesheet[] timesheets =
-                sourceDatabaseReader.GetTimesheets(migrationInfo, cancellationToken);
+                TimesheetMigration.ConvertTimesheets(sourceDatabaseReader, migrationInfo, cancellationToken);
             // Timesheets are inserted one at a time in source order; a failure partway leaves the
             // earlier ones already inserted.
             foreach (var timesheet in timesheets)
@@ -69,25 +69,25 @@ internal partial class MigrationStartupService : IStartupService
             // present.
             if (lastActiveTag != null)
             {
-                await lastActiveTagDatabase.WriteAsync(lastActiveTag, cancellationToken).ConfigureAwait(false);
+                await lastActiveTagDatabase.UpdateLastActiveTagControllerAsync(lastActiveTag, cancellationToken).ConfigureAwait(false);
             }
 
             LastStopwatchTag lastStopwatchTag = sourceDatabaseReader.GetLastStopwatchTag(cancellationToken);
             if (lastStopwatchTag != null)
             {
-                await lastActiveTagDatabase.WriteAsync(lastStopwatchTag, cancellationToken).ConfigureAwait(false);
+                await lastActiveTagDatabase.UpdateLastStopwatchTagAsync(lastStopwatchTag, cancellationToken).ConfigureAwait(false);
             }
 
             LastTimerDurations timerDurations = sourceDatabaseReader.GetLastTimerDurations(cancellationToken);
             if (timerDurations != null)
             {
-                await lastActiveTagDatabase.WriteAsync(timerDurations, cancellationToken).ConfigureAwait(false);
+                await lastActiveTagDatabase.UpdateLastTimerDurationsAsync(timerDurations, cancellationToken).ConfigureAwait(false);
             }
 
             LastPomodoroTag lastPomodoroTag = sourceDatabaseReader.GetLastPomodoroTag(cancellationToken);
             if (lastPomodoroTag != null)
             {
-                await lastActiveTagDatabase.WriteAsync(lastPomodoroTag, cancellationToken).ConfigureAwait(false);
+                await lastActiveTagDatabase.UpdateLastPomodoroTagAsync(lastPomodoroTag, cancellationToken).ConfigureAwait(false);
             }
         }
     }

@@ -13,6 +13,7 @@ using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.RecentSearch;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Statistics;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagShortcuts;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
+using Shared.Storage;
 using Shared.Storage.AppSettings;
 using Shared.Storage.Databases.Sql;
 using Shared.Storage.QuickBooksSettings;
@@ -85,10 +86,11 @@ internal partial class
         this.tagSourceInstanceDatabase = tagSourceInstanceDatabase;
         this.tagCombinationListDatabase = tagCombinationListDatabase;
         Target = migrationContext;
+        this.configuration = configuration;
 
-        // The reader is built from the configured source and data folders when the service is
-        // constructed, so those folders are fixed for the life of this service.
-        sourceDatabaseReader = SourceDatabaseReader.Instantiate(configuration.SourceFolder, configuration.DataFolder);
+        // The reader is built from the configured source path and password when the service is
+        // constructed, so they are fixed for the life of this service.
+        sourceDatabaseReader = SourceDatabaseReader.Instantiate(configuration.SourceDatabasePath, configuration.DatabasePassword);
 
         // The SQL database path comes from a global setting resolved against the data folder, read
         // from one snapshot taken at construction time; later changes to that setting do not
@@ -96,7 +98,7 @@ internal partial class
         sqlDatabase =
             sqlDatabaseProvider.Instantiate(
                 DatabasePath.Resolve(
-                    globalAppSettings.GetSnapshot().Get<string>(StringTable.Get(20442)),
+                    globalAppSettings.GlobalSettingsSnapshot().Get<string>(StringTable.Get(20442)),
                     configuration.DataFolder));
     }
 
@@ -109,7 +111,7 @@ internal partial class
     {
         using (ActivityScope.Start(StringTable.Get(20416), null))
         {
-            var tagShortcuts = sourceDatabaseReader.ReadTagShortcuts(cancellationToken);
+            var tagShortcuts = TagShortcutConverter.GetTagShortcuts(sourceDatabaseReader, cancellationToken);
             if (tagShortcuts.Any())
             {
                 dynamicSettings = dynamicSettings.Set(StringTable.Get(20465), tagShortcuts);

@@ -24,6 +24,7 @@ class Program
             // Setting Cancel keeps the process alive after Ctrl+C so the token can stop the
             // migration and Main can still return an exit code.
             e.Cancel = true;
+            _cancelled = true;
             cts.Cancel();
         };
 

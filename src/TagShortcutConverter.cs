@@ -1,8 +1,8 @@
 using System.Linq;
 using System.Threading;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagShortcuts;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagShortcuts;
 
 /// <summary>
 /// Copies each source tag shortcut's tags, note and key into the target shape.
@@ -13,13 +13,13 @@ internal class TagShortcutConverter
         SourceDatabaseReader source,
         CancellationToken cancellationToken)
     {
-        var sourceTagShortcuts = source.GetTagShortcuts(cancellationToken);
+        var sourceTagShortcuts = source.ReadTagShortcuts(cancellationToken);
         // ToArray reads the whole source sequence eagerly.
         return sourceTagShortcuts.Select(t => new TagShortcut
             {
-                Tags = t.Tags(),
-                Notes = t.Note(),
-                Key = t.Key()
+                Tags = t.TagGroups,
+                Notes = t.Notes,
+                Key = t.Key
             })
             .ToArray();
     }

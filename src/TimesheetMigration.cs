@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using CyveTor.Client.Win.Migrator.Commands.Migrate;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Timesheets;
+using ManicTime.Client.Win.Migrator.Commands.Migrate;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Timesheets;
 using Shared.Storage.Timesheets;
 
 /// <summary>
@@ -21,7 +21,7 @@ internal static class TimesheetMigration
         Func<SourceTimeSheet, Timesheet> mapper = timesheet => ConvertTimesheet(timesheet, migrationInfo);
         // The whole sequence is materialised here, so every source timesheet is read and converted
         // before this returns.
-        return source.GetTimesheets(cancellationToken).Select(mapper).ToArray();
+        return source.ReadTimeSheets(cancellationToken).Select(mapper).ToArray();
     }
 
     private static Timesheet ConvertTimesheet(SourceTimeSheet sourceTimeSheet, MigrationInfo migrationInfo)
@@ -31,11 +31,11 @@ internal static class TimesheetMigration
         // New timesheet can have previously saved state date-range view.
         var stateView = sourceTimeSheet.StateDateRangeViewSave;
         // A missing saved state view gives a date-range type of -1 and null start and end strings.
-        SourceDateRangeType? stateType = stateView == null ? null : (SourceDateRangeType?)stateView.Type;
+        SourceDateRangeType? stateType = stateView == null ? null : (SourceDateRangeType?)stateView.DateRangeType;
         int? stateTypeValue = stateType.HasValue ? (int)stateType.Value : (int?)null;
         timesheet.SetStateDateRangeType(stateTypeValue != null ? stateTypeValue.Value : -1);
-        timesheet.SetStateStart(stateView == null ? null : stateView.StartDate.ToString());
-        timesheet.SetStateEnd(stateView == null ? null : stateView.EndDate.ToString());
+        timesheet.SetStateStart(stateView == null ? null : stateView.From.ToString());
+        timesheet.SetStateEnd(stateView == null ? null : stateView.To.ToString());
 
         // Date range.
         timesheet.SetDateRangeType((int)sourceTimeSheet.DateRangeType);
@@ -113,7 +113,7 @@ internal static class TimesheetMigration
 
         // A name that matches a view timeline is rejected here, so the path falls through to the
         // view mapper.
-        if (migrationInfo.Session.ViewsTimeline.Any(t => string.Equals(t.Name, timelineName)))
+        if (migrationInfo.SourceTimelineIdToTargetTimelineMap.Values.Any(t => string.Equals(t.DisplayName, timelineName)))
         {
             return false;
         }
@@ -136,23 +136,23 @@ internal static class TimesheetMigration
             return false;
         }
 
-        if (!migrationInfo.Session.HasViewTimeline(timelineId))
+        if (!migrationInfo.SourceTimelineIdToTargetTimelineMap.ContainsKey(timelineId))
         {
             return false;
         }
 
-        var timeline = migrationInfo.Session.FindViewTimeline(timelineId);
+        var timeline = migrationInfo.SourceTimelineIdToTargetTimelineMap[timelineId];
 
-        switch (timeline.Type)
+        switch (timeline.SchemaName)
         {
             case "tags":
-                mapped = $"tag:{timeline.Key}";
+                mapped = $"tag:{timeline.TimelineKey}";
                 break;
             case "category":
-                mapped = $"category:{timeline.Name}";
+                mapped = $"category:{timeline.DisplayName}";
                 break;
             default:
-                mapped = $"rule:{timeline.Id}";
+                mapped = $"rule:{timeline.TimelineId}";
                 break;
         }
 

@@ -30,13 +30,13 @@ namespace ManicTime.Client.Win.Migrator
       /// </summary>
       public async Task<int> RunAsync(CancellationToken cancellationToken)
       {
-         if (commandLineParserResult.Arg == "serviceInstall")
+         if (commandLineParserResult.Command == "serviceInstall")
          {
             startupServiceRegistry.Install();
          }
          else
          {
-            TraceTool.Info("Running ManicTime Client Migration. Version: {0}", commandLineParserResult.Arg);
+            TraceTool.Info("Running ManicTime Client Migration. Version: {0}", commandLineParserResult.Command);
             return 1;
          }
 

@@ -1,5 +1,7 @@
 using Autofac;
 using Oblatix.ManicTime.Shared.AppSettings;
+using Oblatix.ManicTime.Shared.DeviceInformation;
+using Oblatix.ManicTime.Shared.StartupServices;
 using ManicTime.Client.Win.Migrator.Commands.Migrate;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core;
@@ -7,10 +9,14 @@ using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.RecentSearch;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Statistics;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
 using Shared.Storage.AppSettings;
+using Shared.Storage.Databases.Sql.Timelines;
 using Shared.Storage.DocumentDb;
 using Shared.Storage.QuickBooksSettings;
+using Shared.Storage.Sqlite;
 using Shared.Storage.Sqlite.DocumentDb;
 using Shared.Storage.Sqlite.Sequences;
+using Shared.Storage.Timelines;
+using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
 using Shared.Storage.Timesheets;
 
 namespace ManicTime.Client.Win.Migrator
@@ -26,9 +32,11 @@ namespace ManicTime.Client.Win.Migrator
         {
             // Main
             builder.RegisterType<ApplicationController>();
+            builder.RegisterType<StartupServiceController>();
+            builder.RegisterType<DeviceInfoReader>().As<IDeviceInfoReader>();
 
             // Settings
-            builder.Register<IGlobalAppSettingsSnapshot>(_ => _.Resolve<GlobalAppSettings>().Snapshot());
+            builder.Register<IGlobalAppSettingsSnapshot>(_ => _.Resolve<GlobalAppSettings>().GlobalSettingsSnapshot());
             // The settings snapshot above is taken from GlobalAppSettings at each resolve, so
             // later setting changes are not seen by an already resolved snapshot.
             builder.RegisterType<SettingsDatabase>();
@@ -39,6 +47,11 @@ namespace ManicTime.Client.Win.Migrator
                 _.Resolve<SqliteDocumentDatabaseProvider>(),
                 _.Resolve<SqliteSequence>()
             ));
+
+            builder.RegisterType<SqliteConnectionStringFactory>().As<ISqliteConnectionStringFactory>();
+            builder.RegisterType<SqlTimelineDatabaseProvider>().As<ISqlTimelineDatabaseProvider>();
+            builder.RegisterType<TimelineService>().As<ITimelineService>();
+            builder.RegisterType<ChangeLogEntityKeyIndexDatabase>().As<IChangeLogEntityKeyIndexDatabase>();
 
             builder.RegisterType<TargetCoreDatabase>();
 
@@ -57,7 +70,7 @@ namespace ManicTime.Client.Win.Migrator
             builder.RegisterType<RecentSearchesDatabase>();
             builder.RegisterType<LastActiveTagDatabase>();
 
-            builder.RegisterType<ProgressReport>();
+            builder.RegisterType<ProgressReport>().SingleInstance();
         }
 
     }

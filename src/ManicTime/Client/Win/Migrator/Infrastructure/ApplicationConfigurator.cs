@@ -1,10 +1,19 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using Autofac;
 using Autofac.Builder;
+using ManicTime.Client.Win.Migrator.CommandLineParsing;
+using ManicTime.Client.Win.Migrator.Commands.Migrate;
+using Oblatix.ManicTime.Client.Win.Logging;
+using Oblatix.ManicTime.Shared;
+using Oblatix.ManicTime.Shared.AppSettings;
 using Oblatix.ManicTime.Shared.Helpers;
 using Oblatix.ManicTime.Shared.Ioc;
+using Oblatix.ManicTime.Shared.StartupServices;
 using Shared.Storage.Sqlite;
 
 namespace ManicTime.Client.Win.Migrator.Infrastructure
@@ -14,6 +23,45 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure
       private readonly List<Assembly> applicationAssemblies = new List<Assembly>();
       private readonly Dictionary<object, List<Type>> instancesWithTypes = new Dictionary<object, List<Type>>();
       private bool isConfigured;
+
+      /// <summary>
+      /// Parses the arguments, builds the global settings from the options, configures the
+      /// container and runs the command. No arguments give exit code 1.
+      /// </summary>
+      public static async Task<int> StartApp(string[] args, CancellationToken cancellationToken)
+      {
+         var commandLineParserResult = CommandLineParser.Parse(args, CommandLineParameters.All);
+         if (commandLineParserResult == null)
+            return 1;
+
+         var parameters = commandLineParserResult.Parameters;
+         var dataFolder = Path.GetFullPath(parameters.TryGetValue(CommandLineParameters.DataDir.Name, out var dataDir) ? dataDir : Environment.CurrentDirectory);
+         var tempFolder = parameters.TryGetValue(CommandLineParameters.TempDir.Name, out var tempDir) ? Path.GetFullPath(tempDir) : Path.Combine(dataFolder, "Temp");
+         var logsFolder = parameters.TryGetValue(CommandLineParameters.LogsDir.Name, out var logsDir) ? Path.GetFullPath(logsDir) : Path.Combine(dataFolder, "Logs");
+         var profiler = parameters.ContainsKey(CommandLineParameters.Profiler.Name);
+         parameters.TryGetValue(CommandLineParameters.Password.Name, out var password);
+         parameters.TryGetValue(CommandLineParameters.SourceDatabaseFile.Name, out var sourceDatabaseFile);
+
+         Logger.Configure(logsFolder, profiler);
+
+         var settings = GlobalAppSettings.WithSavedValues(new DynamicSettings()
+            .Set(ManicTimeConstants.LocalDataFolderPropertyName, dataFolder)
+            .Set(ManicTimeConstants.TempDataFolderPropertyName, tempFolder)
+            .Set(ManicTimeConstants.LogsFolderPropertyName, logsFolder)
+            .Set(ManicTimeConstants.ProfilerPropertyName, profiler)
+            .Set(ManicTimeConstants.DatabasePasswordPropertyName, password)
+            .Set(ManicTimeConstants.DatabaseFileNamePropertyName, sourceDatabaseFile));
+         var settingsSource = new MigratorSettingsSourceSource(settings);
+
+         var serviceLocator = new ApplicationConfigurator()
+            .WithAssembly(typeof(ApplicationConfigurator).Assembly)
+            .WithInstance(commandLineParserResult)
+            .WithInstance(new GlobalAppSettings(settingsSource, settingsSource))
+            .WithInstance<IStartupServiceRegistry>(new StartupServiceRegistry().AddMigrateCommandStartupServices())
+            .Configure();
+
+         return await serviceLocator.Resolve<ApplicationController>().RunAsync(cancellationToken).ConfigureAwait(false);
+      }
 
       public ApplicationConfigurator WithAssembly(Assembly assembly)
       {
@@ -75,8 +123,10 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure
       {
          foreach (var applicationAssembly in applicationAssemblies)
          {
-            // Registers every type in the assembly under its own type.
-            containerBuilder.RegisterAssemblyTypes(applicationAssembly);
+            // Registers every type in the assembly under its own type, keeping the instances
+            // registered before as the defaults, then the assembly's modules.
+            containerBuilder.RegisterAssemblyTypes(applicationAssembly).PreserveExistingDefaults();
+            containerBuilder.RegisterAssemblyModules(applicationAssembly);
          }
       }
    }

@@ -1,3 +1,4 @@
+using System.IO;
 using Oblatix.ManicTime.Shared.AppSettings;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate
@@ -9,6 +10,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
 
         public string SourceDatabasePath => _sourceDatabasePath;
         public string DatabasePassword => _databasePassword;
+
+        /// <summary>
+        /// The folder the source database lies in.
+        /// </summary>
+        public string DataFolder => Path.GetDirectoryName(_sourceDatabasePath);
 
         public MigrateConfiguration(string sourceDatabasePath, string databasePassword)
         {

@@ -2,6 +2,7 @@ using Autofac;
 using Oblatix.ManicTime.Shared;
 using Oblatix.ManicTime.Shared.AppSettings;
 using Oblatix.ManicTime.Shared.StartupServices;
+using ManicTime.Client.Win.Migrator.Infrastructure;
 using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
 using ManicTime.Client.Win.Migrator.Infrastructure.Logging;
 using ManicTime.Client.Win.Migrator.Properties;
@@ -17,7 +18,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
     public class MigrateConfigurationStartupService : IStartupService
     {
         private const string SourceDatabaseName = "ManicTime.sdf";
-        private const string TargetDatabaseName = "ManicTimeCore.db";
+        internal const string TargetDatabaseName = "ManicTimeCore.db";
 
         private readonly GlobalAppSettings _appSettings;
         private readonly ISqliteConnectionStringFactory _sqliteConnectionStringFactory;
@@ -80,13 +81,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
 
             using (ActivityScope.Start(ManicTimeConstants.CopyDatabaseActivityName, null))
             {
-                var progress = _progressReport.CreateProgressCallback(new FileInfo(_sourceDatabasePath).Length, ManicTimeConstants.DatabaseCopyProgressWeight);
+                var progress = _progressReport.GetReporter(new FileInfo(_sourceDatabasePath).Length, ManicTimeConstants.DatabaseCopyProgressWeight);
 
                 if (!Directory.Exists(appSettings.GetTempDataFolder()))
                     Directory.CreateDirectory(appSettings.GetTempDataFolder());
 
                 await FileHelper
-                    .CopyFileAsync(_sourceDatabasePath, _sourceDatabaseCopyPath, true, progress, cancellationToken)
+                    .CopyAsync(_sourceDatabasePath, _sourceDatabaseCopyPath, true, progress, cancellationToken)
                     .ConfigureAwait(false);
             }
 
@@ -120,7 +121,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
 
         public Task StopAsync(CancellationToken cancellationToken)
         {
-            if (ApplicationController.IsMigrationSuccessful)
+            if (MigrationResult.Completed)
             {
                 var appSettings = _appSettings.GlobalSettingsSnapshot();
 
@@ -137,7 +138,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
                 MigratorLogger.Log(new ConsoleEntry.Info(Resources.LogMigrationFinished));
             }
 
-            _progressReport.Complete();
+            _progressReport.ReportCompleted();
             return Task.FromResult(true);
         }
 

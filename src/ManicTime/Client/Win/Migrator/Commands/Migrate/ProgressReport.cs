@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
 using ManicTime.Client.Win.Migrator.Infrastructure;
+using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
+using ManicTime.Client.Win.Migrator.Infrastructure.Logging;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate
 {
@@ -44,7 +46,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
             if (_lastPercentage != p)
             {
                 _lastPercentage = p;
-                ErrorLogger.Log(p.ToString());
+                MigratorLogger.Log(new ConsoleEntry.Progress(p));
             }
         }
 

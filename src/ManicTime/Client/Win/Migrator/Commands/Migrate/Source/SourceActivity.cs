@@ -65,5 +65,31 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             _endTime = endTime;
             _textData = textData;
         }
+
+        public SourceActivity(int activityId, string details, int? startTimeOffset, int? endTimeOffset, IntDateTime period)
+            : this(activityId, period.Caption, null, null,
+                new DateTimeOffset(period.StartTime, TimeSpan.FromMinutes(startTimeOffset ?? 0)),
+                new DateTimeOffset(period.EndTime, TimeSpan.FromMinutes(endTimeOffset ?? 0)),
+                details)
+        {
+        }
+
+        #region Values other readers fill
+
+        public SourceActivity()
+        {
+        }
+
+        public int ID { get; set; }
+        public int TimelineID { get; set; }
+        public DateTime StartTimeUtc { get; set; }
+        public double StartTimeZoneOffset { get; set; }
+        public DateTime EndTimeUtc { get; set; }
+        public double EndTimeZoneOffset { get; set; }
+        public int FolderID { get; set; }
+        public int? GroupID { get; set; }
+        public string Comment { get; set; }
+
+        #endregion
     }
 }

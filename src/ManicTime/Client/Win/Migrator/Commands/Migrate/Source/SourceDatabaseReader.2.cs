@@ -10,7 +10,7 @@ using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Server;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBooks;
 using Newtonsoft.Json;
-using Oblatix.ManicTime.Shared.Database;
+using ManicTime.Client.Win.Migrator.Infrastructure;
 using Logging = Oblatix.ManicTime.Client.Win.Logging;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
@@ -18,7 +18,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
     public partial class SourceDatabaseReader
     {
         /// <summary>
-        /// Returns null when no 'LastTimerDurations' row exists; otherwise the stored JSON text is
+        /// Returns null when no 'LastPomodoroTag' row exists; otherwise the stored JSON text is
         /// turned into the result object by Json.NET.
         /// </summary>
         public SourceLastPomodoroTag GetLastPomodoroTag(CancellationToken cancellationToken)
@@ -32,7 +32,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 // than once.
                 var storedValueData =
                     connection.ExecuteScalar<string>(
-                        @"SELECT TOP 1 [StoredValue] FROM [Settings] WHERE [SettingName] ='LastTimerDurations'");
+                        @"SELECT TOP 1 [StoredValue] FROM [Settings] WHERE [SettingName] ='LastPomodoroTag'");
                 if (storedValueData != null)
                     return JsonConvert.DeserializeObject<SourceLastPomodoroTag>(storedValueData);
             }
@@ -87,7 +87,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         /// and reader stay open across yields and are disposed only when enumeration ends or the
         /// enumerator is disposed. Callers should finish or dispose the enumeration promptly.
         /// </summary>
-        public IEnumerable<SourceTimeline> GetTimelines(CancellationToken cancellationToken)
+        public IEnumerable<SourceTimeline> ReadGroupTimelines(CancellationToken cancellationToken)
         {
             using (Logging.Logger.CreateMethodScope())
             using (var connection = OpenConnection(cancellationToken))

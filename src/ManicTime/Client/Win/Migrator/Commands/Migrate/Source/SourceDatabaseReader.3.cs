@@ -5,11 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Autofac;
-using ManicTime.Client.Win.Migrator.Commands.Compact.Mtd;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target;
-using ManicTime.Client.Win.Migrator.Commands.SetCredentials;
 using ManicTime.Client.Win.Migrator.Infrastructure;
-using ManicTime.Client.Win.Migrator.Infrastructure.Extensions;
 using Shared.Storage;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source

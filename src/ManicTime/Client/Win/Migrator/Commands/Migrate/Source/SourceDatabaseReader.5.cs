@@ -7,8 +7,6 @@ using System.Threading;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target;
 using ManicTime.Client.Win.Migrator.Infrastructure;
-using ManicTime.Client.Win.Migrator.ProgressVisualisation;
-using ManicTime.Shared.Data.External;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {

@@ -20,7 +20,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         /// </summary>
         /// <param name="cancellationToken">Token for cancelling task</param>
         /// <returns>Statistics of each group</returns>
-        public IEnumerable<SourceDbGroupStatisticsGroup> GetGroupStatistics (CancellationToken cancellationToken)
+        public IEnumerable<SourceDbGroupStatisticsGroup> GetGroupDurationStatistics (CancellationToken cancellationToken)
         {
             // Rows come out largest total Duration first. SessionCount is selected but never read;
             // the mapping uses only columns 0 to 3.
@@ -30,7 +30,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
             // The activity scope covers the entire enumeration, not just the method call, because
             // it is disposed only when the iterator completes or is disposed.
-            using (ActivityScope.Start(nameof(GetGroupStatistics), null))
+            using (ActivityScope.Start(nameof(GetGroupDurationStatistics), null))
             {
                 // Nothing runs until the first MoveNext, so this check and the connection opening
                 // happen on first enumeration, not when the method is called.
@@ -49,7 +49,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                         // enumeration.
                         yield return new SourceDbGroupStatisticsGroup
                         {
-                            GroupId = (string) row[1],
+                            GroupId = (int?) row[1],
                             GroupName = (string) row[0],
                             Duration = (long) row[2],
                             SensitiveDuration = (long) row[3]

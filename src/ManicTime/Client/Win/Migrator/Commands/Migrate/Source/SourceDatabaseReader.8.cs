@@ -55,7 +55,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 						// Row layout: column 0 holds the document's JSON, column 1 a value stored
 						// on the document separately from that JSON.
 						SourceServerDocument document = JsonConvert.DeserializeObject<SourceServerDocument>(JsonStringReader.Read(row[0]), JsonSettingsFactory.Create());
-						SelfReferenceHolder073.Assign(document, ValueConverter.Convert(row[1]));
+						document.DocumentId = ValueConverter.Convert(row[1]);
 						current = document;
 						state = 1;
 						return true;
@@ -227,11 +227,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 						SourceTimelineShare share = new SourceTimelineShare();
 						// Columns 0 to 2 are always converted; columns 3 and 4 may be null in the
 						// database and convert with a null fallback.
-						SelfReferenceHolder080.Assign(share, ValueConverter.Convert(row[0]));
-						SelfReferenceHolder081.Assign(share, ValueConverter.Convert(row[1]));
-						SelfReferenceHolder082.Assign(share, ValueConverter.Convert(row[2]));
-						SelfReferenceHolder083.Assign(share, NullableValueConverter.Convert(row[3], null));
-						SelfReferenceHolder084.Assign(share, NullableValueConverter.Convert(row[4], null));
+						share.TimelineShareId = ValueConverter.Convert(row[0]);
+						share.CreatedStamp = ValueConverter.Convert(row[1]);
+						share.SyncedStamp = ValueConverter.Convert(row[2]);
+						share.ServerGuid = NullableValueConverter.Convert(row[3], null);
+						share.TimelineName = NullableValueConverter.Convert(row[4], null);
 						currentShare = share;
 						state = 1;
 						return true;
@@ -386,8 +386,8 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 						// Unlike server documents, the JSON column may be null here; it goes
 						// through the nullable converter before deserializing.
 						SourceFreshBooksDailyTimeEntryPerProjectDocument entry = JsonConvert.DeserializeObject<SourceFreshBooksDailyTimeEntryPerProjectDocument>(NullableValueConverter.Convert(row[0], null), JsonSettingsFactory.Create());
-						SelfReferenceHolder090.Assign(entry, NullableValueConverter.Convert(row[1], null));
-						SelfReferenceHolder091.Assign(entry, NullableValueConverter.Convert(row[2], null));
+						entry.ClassId = NullableValueConverter.Convert(row[1], null);
+						entry.Document = NullableValueConverter.Convert(row[2], null);
 						currentEntry = entry;
 						state = 1;
 						return true;

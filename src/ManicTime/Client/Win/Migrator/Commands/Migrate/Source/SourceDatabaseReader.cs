@@ -546,7 +546,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             }
         }
 
-        public IEnumerable<SourceDbStatisticsGroup> GetStatisticsGroups(CancellationToken cancellationToken)
+        public IEnumerable<SourceDbStatisticsGroup> GetSourceStatisticsGroups(CancellationToken cancellationToken)
         {
             using (var connection = CreateConnection(cancellationToken))
             {

@@ -1,5 +1,3 @@
-using Oblatix.ManicTime.Shared.Data.SqlDatabase;
-
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
     /// <summary>

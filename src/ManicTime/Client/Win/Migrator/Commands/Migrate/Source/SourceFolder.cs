@@ -11,12 +11,16 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         private readonly int _folderId;
         private readonly string _displayName;
         private readonly int _color;
-        private readonly string _key;
+        private string _key;
 
         public int FolderId => _folderId;
         public string DisplayName => _displayName;
         public int Color => _color;
-        public string Key => _key;
+        public string Key
+        {
+            get => _key;
+            set => _key = value;
+        }
 
         public SourceFolder(int folderId, string displayName, int color, string key)
         {
@@ -25,6 +29,18 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             _color = color;
             _key = key;
         }
+
+        #endregion
+
+        #region Values other readers fill
+
+        public SourceFolder()
+        {
+        }
+
+        public int ID { get; set; }
+        public int TimelineID { get; set; }
+        public string Name { get; set; }
 
         #endregion
     }

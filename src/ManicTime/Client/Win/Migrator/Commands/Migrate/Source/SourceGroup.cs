@@ -15,7 +15,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         private readonly byte[] _icon32;
         private readonly int? _folderId;
         private readonly string _textData;
-        private readonly string _key;
+        private string _key;
         private readonly bool _deleteWhenNotUsed;
         private readonly bool _skipColor;
 
@@ -30,7 +30,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         public byte[] Icon32 => _icon32;
         public int? FolderId => _folderId;
         public string TextData => _textData;
-        public string Key => _key;
+        public string Key
+        {
+            get => _key;
+            set => _key = value;
+        }
         public bool DeleteWhenNotUsed => _deleteWhenNotUsed;
         public bool SkipColor => _skipColor;
 
@@ -46,6 +50,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             _key = key;
             _deleteWhenNotUsed = deleteWhenNotUsed;
             _skipColor = skipColor;
+        }
+
+        public SourceGroup(int groupId, string displayName, int? color)
+            : this(groupId, displayName, color ?? 0, null, null, null, null, null, false, false)
+        {
         }
 
         /// <summary>
@@ -66,6 +75,17 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 _deleteWhenNotUsed,
                 _skipColor);
         }
+
+        #endregion
+
+        #region Values other readers fill
+
+        public SourceGroup()
+        {
+        }
+
+        public int ID { get; set; }
+        public string Name { get; set; }
 
         #endregion
     }

@@ -8,10 +8,10 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
     {
         #region SourceGroupList
 
-        private readonly int _groupListId;
+        private int _groupListId;
         private readonly bool _deleteWhenNotUsed;
         private readonly int? _color;
-        private readonly int[] _groupIds;
+        private int[] _groupIds;
 
         public int GroupListId => _groupListId;
         public bool DeleteWhenNotUsed => _deleteWhenNotUsed;
@@ -30,6 +30,49 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             _groupIds = groupIds;
         }
 
+        public SourceGroupList(int groupListId, string name, bool showTimer, SourceGroupListType groupListType, SourceTimeLineGranularity summaryGranularity, int[] groupIds)
+        {
+            _groupListId = groupListId;
+            _groupIds = groupIds;
+            Name = name;
+            ShowTimer = showTimer;
+            GroupListType = groupListType;
+            SummaryGranularity = summaryGranularity;
+        }
+
+        public bool ShowTimer { get; }
+        public SourceGroupListType GroupListType { get; }
+        public SourceTimeLineGranularity SummaryGranularity { get; }
+
         #endregion
+
+        #region Values other readers fill
+
+        public SourceGroupList()
+        {
+        }
+
+        public int ID { get; set; }
+        public string Name { get; set; }
+        public bool IsDefault { get; set; }
+        public string Categories { get; set; }
+        public string Key { get; set; }
+        public string DefaultGroupKey { get; set; }
+
+        #endregion
+    }
+
+    public enum SourceGroupListType
+    {
+        Tags,
+        Category
+    }
+
+    public enum SourceTimeLineGranularity
+    {
+        None,
+        Day,
+        Week,
+        Month
     }
 }

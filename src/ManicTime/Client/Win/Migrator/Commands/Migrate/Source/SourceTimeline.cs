@@ -1,3 +1,5 @@
+using System;
+
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
     /// <summary>
@@ -46,5 +48,57 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         }
 
         #endregion
+
+        #region Values other readers fill
+
+        public SourceTimeline()
+        {
+        }
+
+        public int ID { get; set; }
+        public string Key { get; set; }
+        public string Guid { get; set; }
+        public string Name { get; set; }
+        public long? Created { get; set; }
+        public long? Modified { get; set; }
+        public DateTime? StartDate { get; set; }
+        public DateTime? EndDate { get; set; }
+        public string CreationDate { get; set; }
+        public string HistoryOffset { get; set; }
+        public int? ParentId { get; set; }
+
+        /// <summary>
+        /// The kind of timeline, read from its generic type name; timelines migrate in this order.
+        /// </summary>
+        public SourceTimelineType Type
+        {
+            get
+            {
+                switch (_genericTypeName)
+                {
+                    case "ComputerUsage":
+                        return SourceTimelineType.ComputerUsage;
+                    case "Applications":
+                        return SourceTimelineType.Applications;
+                    case "Documents":
+                        return SourceTimelineType.Documents;
+                    default:
+                        return SourceTimelineType.Other;
+                }
+            }
+        }
+
+        #endregion
+    }
+
+    /// <summary>
+    /// Applications come before documents, whose activities can refer to application activities.
+    /// </summary>
+    public enum SourceTimelineType
+    {
+        ComputerUsage,
+        Applications,
+        Documents,
+        Other
     }
 }

@@ -38,5 +38,18 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics
         }
 
         #endregion
+
+        #region Values other readers fill
+
+        public string Name { get; set; }
+        public string GroupName { get; set; }
+        public long Duration { get; set; }
+        public long SensitiveDuration { get; set; }
+        public int T1 { get; set; }
+        public int T2 { get; set; }
+        public int? Rows { get; set; }
+        public int? Days { get; set; }
+
+        #endregion
     }
 }

@@ -1,3 +1,5 @@
+using System;
+
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts
 {
     /// <summary>
@@ -28,6 +30,18 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts
             get => _key;
             set => _key = value;
         }
+
+        #endregion
+
+        #region Values other readers fill
+
+        public int Id { get; set; }
+        public string KeyboardShortcutKey { get; set; }
+        public string PathKey { get; set; }
+        public string Title { get; set; }
+        public bool IsPinned { get; set; }
+        public int? PinnedOrderIndex { get; set; }
+        public DateTime? LastUsageTimeUtc { get; set; }
 
         #endregion
     }

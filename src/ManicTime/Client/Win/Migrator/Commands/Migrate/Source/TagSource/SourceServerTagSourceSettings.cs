@@ -15,6 +15,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource
             set => _serverId = value;
         }
 
+        /// <summary>
+        /// The serial number of the planner the server tags belong to.
+        /// </summary>
+        public string PlannerId { get; set; }
+
         #endregion
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource
 {
     /// <summary>
@@ -11,6 +13,15 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource
         public SourceTagSourceItem[] Tags { get; set; }
         public string Timestamp { get; set; }
         public int TagSourceInstanceId { get; set; }
+        public Dictionary<string, int> TagCounts { get; set; }
+
+        #endregion
+
+        #region Values other readers fill
+
+        public string TagSourceName { get; set; }
+        public string LayerCacheKey { get; set; }
+        public string SerializedObject { get; set; }
 
         #endregion
     }

@@ -4,7 +4,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource
     /// Tag source instance record. SerializedSettings stays an unparsed string, so its format is
     /// left to whoever reads it.
     /// </summary>
-    public class SourceTagSourceInstanceDocument
+    public class SourceTagSourceInstanceDocument : SourceTagSourceDocumentBase
     {
         #region SourceTagSourceInstanceDocument
 
@@ -14,6 +14,22 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource
         public bool IsApprovedTagSource { get; set; }
         public string SerializedSettings { get; set; }
         public int DocumentId { get; set; }
+
+        /// <summary>
+        /// An instance is its own tag source document, known by its document id.
+        /// </summary>
+        public override int Id => DocumentId;
+
+        #endregion
+
+        #region Values other readers fill
+
+        public string TagSourceName { get; set; }
+        public long? IsTimerInUse { get; set; }
+        public long? LastUsedStamp { get; set; }
+        public long? IsReadOnly { get; set; }
+        public long? PromoteActiveLayerCount { get; set; }
+        public string SerializedObject { get; set; }
 
         #endregion
     }

@@ -9,6 +9,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource
 
         public string[] Tags { get; set; }
         public string Notes { get; set; }
+        public int TagCount { get; set; }
 
         #endregion
     }

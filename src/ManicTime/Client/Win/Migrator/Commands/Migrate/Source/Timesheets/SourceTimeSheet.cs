@@ -1,3 +1,4 @@
+using System;
 using Oblatix.ManicTime.Shared.TimeSheet;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Timesheets
@@ -19,7 +20,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Timesheets
         private SourceColumnsViewSave _columnsViewSave;
         private SourceTimelineSelectViewSave _timelineSelectViewSave;
         private SourceRoundViewSave _roundViewSave;
-        private string _filter;
+        private SourceTimesheetFilter _filter;
         private bool _useTimeFormat;
         private string _name;
         private string _nameTranslationKey;
@@ -54,7 +55,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Timesheets
             set => _roundViewSave = value;
         }
 
-        public string Filter
+        public SourceTimesheetFilter Filter
         {
             get => _filter;
             set => _filter = value;
@@ -81,6 +82,32 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Timesheets
             get => _nameTranslationKey;
             set => _nameTranslationKey = value;
         }
+
+        #endregion
+
+        #region Values the timesheet conversion reads
+
+        public SourceDateRangeViewSave StateDateRangeViewSave { get; set; }
+        public SourceDateRangeType DateRangeType { get; set; }
+        public SourceTimesheetActivities ExcludedActivities { get; set; }
+        public SourceTimesheetLabels Labels { get; set; }
+        public int TimeSummaryOptions { get; set; }
+        public bool AffectsTimeTrackingCoverage { get; set; }
+        public int TimeSummaryType { get; set; }
+        public int Availability { get; set; }
+
+        #endregion
+
+        #region Values other readers fill
+
+        public string TimesheetKey { get; set; }
+        public DateTime StartTime { get; set; }
+        public DateTime EndTime { get; set; }
+        public DateTime LastUpdateTime { get; set; }
+        public DateTime ValidFrom { get; set; }
+        public DateTime ValidTo { get; set; }
+        public bool IsActive { get; set; }
+        public bool IsGrayed { get; set; }
 
         #endregion
     }

@@ -1,3 +1,5 @@
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.ActiveTag;
+
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag
 {
     /// <summary>
@@ -12,6 +14,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag
         {
             WorkTag = workTag;
             BreakTag = breakTag;
+        }
+
+        public static implicit operator LastPomodoroTag(SourceLastPomodoroTag source)
+        {
+            return source == null
+                ? null
+                : new LastPomodoroTag(new TagNoteCombination(source.LastWorkTags, source.LastWorkNotes), new TagNoteCombination(source.LastBreakTags, source.LastBreakNotes));
         }
     }
 }

@@ -1,3 +1,5 @@
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.ActiveTag;
+
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag
 {
     /// <summary>
@@ -8,6 +10,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag
     {
         public LastStopwatchTag(string[] tags, string notes) : base(tags, notes)
         {
+        }
+
+        public static implicit operator LastStopwatchTag(SourceLastStopwatchTag source)
+        {
+            return source == null ? null : new LastStopwatchTag(source.LastTags, source.LastNotes);
         }
     }
 }

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.ActiveTag;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag
 {
@@ -13,6 +15,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag
         public LastTimerDurations(List<LastDurationKeyValuePair> durationList)
         {
             DurationList = durationList;
+        }
+
+        public static implicit operator LastTimerDurations(SourceLastTimerDurations source)
+        {
+            return source == null
+                ? null
+                : new LastTimerDurations(source.LastTimerDurationList?.Select(pair => new LastDurationKeyValuePair(pair.Key, pair.Value)).ToList());
         }
     }
 }

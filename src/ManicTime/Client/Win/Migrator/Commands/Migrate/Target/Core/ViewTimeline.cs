@@ -38,5 +38,25 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
         public Dictionary<string, object> Properties { get; set; }
 
         #endregion
+
+        #region properties of a view over a date range
+
+        public string Description { get; set; }
+
+        public DateTime StartTime { get; set; }
+
+        public DateTime EndTime { get; set; }
+
+        public DateTime? CreationTime { get; set; }
+
+        public double HistoryOffsetSeconds { get; set; }
+
+        public string TargetFileName { get; set; }
+
+        public string TargetFolderName { get; set; }
+
+        public int? ParentId { get; set; }
+
+        #endregion
     }
 }

@@ -28,8 +28,8 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Plugins
             // Defaults: the key passed in, the source address, the base schema and no properties.
             // A plugin overwrites only the outputs it is handed.
             viewTimelineKey = timelineKey;
-            var sourceSchemaName = sourceTimeline.SchemaName;
-            schemaName = sourceTimeline.BaseSchemaName;
+            var sourceSchemaName = sourceTimeline.TypeName;
+            schemaName = sourceTimeline.GenericTypeName;
             sourceAddress = sourceTimeline.SourceAddress;
             properties = null;
 

@@ -4,6 +4,8 @@ using System.Linq;
 using System.Threading;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBooks;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.ServerTags;
 using Newtonsoft.Json;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
@@ -14,7 +16,24 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 		{
 			// Each new document is paired with its old instance id so the caller can map old ids
 			// to new ones.
-			return sourceDatabaseReader.ReadTagSourceInstanceDocuments(cancellationToken).WhereNotMigrated(sourceDatabaseReader, migrationInfo, cancellationToken).Select(item => new System.Tuple<int, TagSourceInstanceDocument>(item.Id, CreateTagSourceInstanceDocument(item))).ToArray();
+			return sourceDatabaseReader.ReadTagSourceInstanceDocuments(cancellationToken).WhereNotMigrated(sourceDatabaseReader, migrationInfo, cancellationToken).Select(item => MigrateSettings(item, sourceDatabaseReader, migrationInfo, cancellationToken)).Where(item => item != null).Select(item => new System.Tuple<int, TagSourceInstanceDocument>(item.DocumentId, CreateTagSourceInstanceDocument(item))).ToArray();
+		}
+
+		/// <summary>
+		/// FreshBooks and server tag sources get their settings in the new shape; a server tag
+		/// source of another planner gives null and is left out.
+		/// </summary>
+		private static SourceTagSourceInstanceDocument MigrateSettings(SourceTagSourceInstanceDocument document, SourceDatabaseReader sourceDatabaseReader, MigrationInfo migrationInfo, CancellationToken cancellationToken)
+		{
+			switch (document.ServiceProviderId)
+			{
+				case "FreshBooks":
+					return FreshBooksHelper.MigrateDocument(document, sourceDatabaseReader, cancellationToken);
+				case "ServerTags":
+					return ServerTagsHelper.MigrateDocument(document, migrationInfo);
+				default:
+					return document;
+			}
 		}
 
 		private static IEnumerable<SourceTagSourceInstanceDocument> WhereNotMigrated(this IEnumerable<SourceTagSourceInstanceDocument> documents, SourceDatabaseReader sourceDatabaseReader, MigrationInfo migrationInfo, CancellationToken cancellationToken)
@@ -24,13 +43,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 				SourceTagSourceDocumentBase result;
 				// Instances of type "url" or "file" are checked by their own id; every other type
 				// is checked by the id of the tag source document looked up from the database.
-				if (document.TagSource.TagSourceType == "url" || document.TagSource.TagSourceType == "file")
+				if (document.ServiceProviderId == "url" || document.ServiceProviderId == "file")
 				{
 					result = document;
 				}
 				else
 				{
-					result = sourceDatabaseReader.ReadTagSourceDocument(document.TagSource.Id, cancellationToken);
+					result = sourceDatabaseReader.ReadTagSourceDocument(document.DocumentId, cancellationToken);
 				}
 				
 				// An instance is kept only when its checked document exists and its id is marked
@@ -44,14 +63,14 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 
 		private static TagSourceInstanceDocument CreateTagSourceInstanceDocument(SourceTagSourceInstanceDocument item)
 		{
-			// A null DocumentJson is passed to the deserializer as an empty string.
+			// Null serialized settings are passed to the deserializer as an empty string.
 			return new TagSourceInstanceDocument
 					{
-						TagId = item.TagSource.Id,
-						TagSourceId = item.TagSourceParent.Id,
-						TagSourceType = item.TagSource.TagSourceType,
-						OrderPriority = item.TagSource.TagOrderPriority,
-						SourceDocument = JsonConvert.DeserializeObject<ExpandoObject>(item.TagSource.DocumentJson ?? string.Empty, JsonSettingsFactory.Create())
+						ServiceProviderId = item.ServiceProviderId,
+						Name = item.Name,
+						StartingTags = item.StartingTags,
+						IsApprovedTagSource = item.IsApprovedTagSource,
+						Settings = JsonConvert.DeserializeObject<ExpandoObject>(item.SerializedSettings ?? string.Empty, JsonSettingsFactory.Create())
 					};
 		}
 
@@ -72,7 +91,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 			return new TagCombinationListDto
 					{
 						Id = tagSourceInstanceId,
-						TagCombinations = document.TagCombinationItems.Select(item => new TagCombinationDto(item.TagCombination, item.TagCount)).ToArray(),
+						TagCombinations = document.Tags.Select(item => new TagCombinationDto(item.Tags, item.TagCount)).ToArray(),
 						TagCounts = document.TagCounts,
 					};
 		}

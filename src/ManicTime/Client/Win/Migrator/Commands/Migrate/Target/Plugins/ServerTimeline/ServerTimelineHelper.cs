@@ -39,7 +39,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Plugins.ServerTi
             timelineKey = matchKey;
 
             // A key already used by a target timeline is skipped so that no duplicate is created.
-            if (migrationInfo.TargetStorageMapping.ViewTimelines.Any<ViewTimeline>(viewTimeline => viewTimeline.TimelineKey == matchKey))
+            if (migrationInfo.SourceTimelineIdToTargetTimelineMap.Values.Any<ViewTimeline>(viewTimeline => viewTimeline.TimelineKey == matchKey))
                 return false;
 
             sourceAddress = serverAddress + ":" + timelineKey;

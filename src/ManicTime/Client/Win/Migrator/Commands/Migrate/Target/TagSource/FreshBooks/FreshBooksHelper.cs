@@ -20,7 +20,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshB
             SourceDatabaseReader sourceDatabaseReader,
             CancellationToken cancellationToken)
         {
-            var settings = JsonConvert.DeserializeObject<SourceFreshBooksTagSourceSettings>(document.Settings);
+            var settings = JsonConvert.DeserializeObject<SourceFreshBooksTagSourceSettings>(document.SerializedSettings);
 
             // All daily records are read from the source database and attached to this one
             // settings document.
@@ -49,7 +49,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshB
             
             // Overwrites the settings JSON in place, so the same document object is returned with
             // the converted settings.
-            document.Settings = JsonConvert.SerializeObject(migratedSettings, JsonSettingsFactory.Create());
+            document.SerializedSettings = JsonConvert.SerializeObject(migratedSettings, JsonSettingsFactory.Create());
             return document;
         }
     }

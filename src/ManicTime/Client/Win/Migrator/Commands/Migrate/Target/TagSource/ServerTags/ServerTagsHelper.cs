@@ -11,7 +11,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.Server
             MigrationInfo migrationInfo)
         {
             var settings = JsonConvert.DeserializeObject<
-                ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource.SourceServerTagSourceSettings>(document.Settings);
+                ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource.SourceServerTagSourceSettings>(document.SerializedSettings);
 
             ServerTagSourceSettings migratedSettings;
             // Only a source whose PlannerId equals the local serial number is carried over, with
@@ -29,7 +29,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.Server
             
             // The document is changed in place and returned, so the caller's source object now
             // holds the new settings JSON.
-            document.Settings = JsonConvert.SerializeObject(migratedSettings, JsonSettingsFactory.Create());
+            document.SerializedSettings = JsonConvert.SerializeObject(migratedSettings, JsonSettingsFactory.Create());
             return document;
         }
     }

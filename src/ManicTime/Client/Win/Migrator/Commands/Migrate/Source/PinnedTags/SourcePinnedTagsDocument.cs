@@ -1,0 +1,7 @@
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.PinnedTags
+{
+    public class SourcePinnedTagsDocument
+    {
+        public SourcePinnedTag[] PinnedTags { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Oblatix.ManicTime.Shared.DeviceInformation
+{
+    public class DeviceInfoReader : IDeviceInfoReader
+    {
+        public string GetDeviceName() => Environment.MachineName;
+    }
+}

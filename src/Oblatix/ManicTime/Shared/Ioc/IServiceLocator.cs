@@ -1,0 +1,7 @@
+namespace Oblatix.ManicTime.Shared.Ioc
+{
+    public interface IServiceLocator
+    {
+        T Resolve<T>();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Oblatix.ManicTime.Shared.TimeSheet
+{
+    public enum TotalType
+    {
+        None,
+        Day,
+        Week,
+        Month
+    }
+}

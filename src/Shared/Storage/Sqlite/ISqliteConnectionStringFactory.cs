@@ -1,0 +1,7 @@
+namespace Shared.Storage.Sqlite
+{
+    public interface ISqliteConnectionStringFactory
+    {
+        string Create(string databasePath, string password, bool createIfMissing);
+    }
+}

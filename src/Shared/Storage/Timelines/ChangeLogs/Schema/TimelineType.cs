@@ -1,0 +1,12 @@
+namespace Shared.Storage.Timelines.ChangeLogs.Schema
+{
+    public class TimelineType
+    {
+        public TimelineType(string key)
+        {
+            Key = key;
+        }
+
+        public string Key { get; }
+    }
+}

@@ -1,0 +1,13 @@
+/// <summary>
+/// Stands where the program reads its hidden numbers: each call returns the number it is given.
+/// </summary>
+internal static class StateCodeProvider
+{
+    public static int Get(int value) => value;
+
+    public static int GetFactor(int value) => value;
+
+    public static int GetCode(int value) => value;
+
+    public static int daw(int value) => value;
+}

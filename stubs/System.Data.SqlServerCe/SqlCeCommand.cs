@@ -1,0 +1,83 @@
+// Stand-in for the real System.Data.SqlServerCe assembly, implemented over SQLite (Mono.Data.Sqlite).
+// The command text is translated (see SqlDialect) and run by SQLite.
+
+using Mono.Data.Sqlite;
+
+namespace System.Data.SqlServerCe
+{
+    public sealed class SqlCeCommand : IDisposable
+    {
+        private readonly SqlCeConnection connection;
+
+        public SqlCeCommand(string commandText, SqlCeConnection connection)
+        {
+            CommandText = commandText;
+            this.connection = connection;
+            Parameters = new SqlCeParameterCollection();
+        }
+
+        public string CommandText { get; }
+
+        public SqlCeParameterCollection Parameters { get; }
+
+        public SqlCeDataReader ExecuteReader()
+        {
+            SqliteCommand command = CreateCommand();
+            try
+            {
+                return new SqlCeDataReader(command, command.ExecuteReader());
+            }
+            catch (SqliteException e)
+            {
+                command.Dispose();
+                throw new SqlCeException(e.Message, e);
+            }
+            catch
+            {
+                command.Dispose();
+                throw;
+            }
+        }
+
+        // First column of the first row (converted like the reader does), null when there is no row.
+        public object ExecuteScalar()
+        {
+            using (SqlCeDataReader reader = ExecuteReader())
+            {
+                if (!reader.Read() || reader.FieldCount == 0)
+                    return null;
+                return reader.GetValue(0);
+            }
+        }
+
+        public int ExecuteNonQuery()
+        {
+            using (SqliteCommand command = CreateCommand())
+            {
+                try
+                {
+                    return command.ExecuteNonQuery();
+                }
+                catch (SqliteException e)
+                {
+                    throw new SqlCeException(e.Message, e);
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+        }
+
+        private SqliteCommand CreateCommand()
+        {
+            if (connection == null)
+                throw new InvalidOperationException("The command has no connection.");
+
+            var command = new SqliteCommand(SqlDialect.Translate(CommandText ?? string.Empty), connection.Inner);
+            foreach (var parameter in Parameters.Items)
+                command.Parameters.AddWithValue(parameter.Key, parameter.Value);
+            return command;
+        }
+    }
+}
