@@ -285,9 +285,12 @@ internal partial class MigrationStartupService : IStartupService
         return null;
     }
 
+    /// <summary>
+    /// A group list's key is its group ids, written as ProcessActivity joins them ("7,9").
+    /// </summary>
     private static string SerializeValue(object key)
     {
-        return Convert.ToString(key);
+        return key is int[] ids ? string.Join(",", ids) : Convert.ToString(key);
     }
 
     public Task StopAsync(CancellationToken cancellationToken)

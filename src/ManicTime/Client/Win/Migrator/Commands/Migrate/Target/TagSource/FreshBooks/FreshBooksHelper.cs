@@ -42,7 +42,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshB
                 Documents = documents.Select(x => new FreshBooksDailyTimeEntryPerProjectDocument()
                     {
                         PluginOwnedTimeEntryIds = x.PluginOwnedTimeEntryIds,
-                        Index = $"{x.GetDate()}/{x.GetProjectId()}"
+                        Index = FreshBooksDailyTimeEntryPerProjectDocument.CreateIndex(x.GetProjectId().ToString(), x.GetDate())
                     })
                     .ToArray()
             };
