@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using ManicTime.Client.Win.Migrator;
 using ManicTime.Client.Win.Migrator.Commands.Migrate;
+using Mono.Data.Sqlite;
 
 namespace Migrator.Tests
 {
@@ -38,6 +40,69 @@ namespace Migrator.Tests
             var path = Path.Combine(Path.GetTempPath(), "migrator-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(path);
             return path;
+        }
+    }
+
+    /// <summary>
+    /// SQLite files for the tests: sources made from stubs/sample-source.sql, targets read back.
+    /// </summary>
+    internal static class Sqlite
+    {
+        public static string SampleScript
+        {
+            get
+            {
+                var folder = AppDomain.CurrentDomain.BaseDirectory;
+                while (!File.Exists(Path.Combine(folder, "stubs", "sample-source.sql")))
+                    folder = Path.GetDirectoryName(folder);
+                return File.ReadAllText(Path.Combine(folder, "stubs", "sample-source.sql"));
+            }
+        }
+
+        /// <summary>
+        /// The sample source, with the extra statements run after it.
+        /// </summary>
+        public static string CreateSample(string path, string extraSql = null)
+        {
+            Execute(path, SampleScript + (extraSql ?? string.Empty));
+            return path;
+        }
+
+        public static void Execute(string path, string sql)
+        {
+            using (var connection = new SqliteConnection($"Data Source={path};Version=3"))
+            {
+                connection.Open();
+                using (var command = new SqliteCommand(sql, connection))
+                    command.ExecuteNonQuery();
+            }
+        }
+
+        public static List<object[]> Query(string path, string sql)
+        {
+            var rows = new List<object[]>();
+            using (var connection = new SqliteConnection($"Data Source={path};Version=3;FailIfMissing=True"))
+            {
+                connection.Open();
+                using (var command = new SqliteCommand(sql, connection))
+                using (var reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        var row = new object[reader.FieldCount];
+                        reader.GetValues(row);
+                        rows.Add(row);
+                    }
+                }
+            }
+
+            return rows;
+        }
+
+        public static object Scalar(string path, string sql)
+        {
+            var rows = Query(path, sql);
+            return rows.Count == 0 ? null : rows[0][0];
         }
     }
 }
