@@ -39,7 +39,7 @@ namespace System.Data.SqlServerCe
             }
         }
 
-        // First column of the first row (converted like the reader does), null when there is no row.
+        // First column of the first row, null when there is no row.
         public object ExecuteScalar()
         {
             using (SqlCeDataReader reader = ExecuteReader())
@@ -50,31 +50,13 @@ namespace System.Data.SqlServerCe
             }
         }
 
-        public int ExecuteNonQuery()
-        {
-            using (SqliteCommand command = CreateCommand())
-            {
-                try
-                {
-                    return command.ExecuteNonQuery();
-                }
-                catch (SqliteException e)
-                {
-                    throw new SqlCeException(e.Message, e);
-                }
-            }
-        }
-
         public void Dispose()
         {
         }
 
         private SqliteCommand CreateCommand()
         {
-            if (connection == null)
-                throw new InvalidOperationException("The command has no connection.");
-
-            var command = new SqliteCommand(SqlDialect.Translate(CommandText ?? string.Empty), connection.Inner);
+            var command = new SqliteCommand(SqlDialect.Translate(CommandText), connection.Inner);
             foreach (var parameter in Parameters.Items)
                 command.Parameters.AddWithValue(parameter.Key, parameter.Value);
             return command;

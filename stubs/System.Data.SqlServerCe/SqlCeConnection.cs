@@ -18,18 +18,14 @@ namespace System.Data.SqlServerCe
 
         public SqlCeConnection(string connectionString)
         {
-            ConnectionString = connectionString;
-
             // Keys are case-insensitive; values may be quoted. "Persist Security Info" is accepted and ignored.
             var builder = new DbConnectionStringBuilder();
-            builder.ConnectionString = connectionString ?? string.Empty;
-            dataSource = GetValue(builder, "Data Source") ?? GetValue(builder, "DataSource");
-            password = GetValue(builder, "Password") ?? GetValue(builder, "Pwd");
+            builder.ConnectionString = connectionString;
+            dataSource = GetValue(builder, "Data Source");
+            password = GetValue(builder, "Password");
             if (string.IsNullOrEmpty(password))
                 password = null;
         }
-
-        public string ConnectionString { get; }
 
         internal SqliteConnection Inner
         {
@@ -43,9 +39,6 @@ namespace System.Data.SqlServerCe
 
         public void Open()
         {
-            if (inner != null)
-                throw new InvalidOperationException("The connection is already open.");
-
             string path = dataSource ?? string.Empty;
             if (path.Length == 0 || !File.Exists(path))
                 throw new SqlCeException(
@@ -77,18 +70,10 @@ namespace System.Data.SqlServerCe
             inner = connection;
         }
 
-        public void Close()
-        {
-            if (inner == null)
-                return;
-            var connection = inner;
-            inner = null;
-            connection.Dispose();
-        }
-
         public void Dispose()
         {
-            Close();
+            inner?.Dispose();
+            inner = null;
         }
 
         private void CheckPassword(SqliteConnection connection, string path)

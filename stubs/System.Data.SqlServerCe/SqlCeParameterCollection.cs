@@ -18,12 +18,7 @@ namespace System.Data.SqlServerCe
         // The name may be given with or without its leading '@'; null is sent as DBNull.
         public void AddWithValue(string parameterName, object value)
         {
-            if (string.IsNullOrEmpty(parameterName))
-                throw new ArgumentException("A parameter name is required.", nameof(parameterName));
-
-            string name = parameterName[0] == '@' || parameterName[0] == ':' || parameterName[0] == '$'
-                ? parameterName
-                : "@" + parameterName;
+            string name = parameterName.StartsWith("@") ? parameterName : "@" + parameterName;
             items.Add(new KeyValuePair<string, object>(name, value ?? DBNull.Value));
         }
     }
