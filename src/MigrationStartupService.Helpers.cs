@@ -8,6 +8,7 @@ using ManicTime.Client.Win.Migrator.Commands.Migrate;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core;
 using ManicTime.Client.Win.Migrator.Infrastructure;
+using Oblatix.ManicTime.Shared.Helpers;
 using Shared.Storage.Databases;
 using Shared.Storage.Databases.Sql.Timelines;
 using Shared.Storage.Timelines;
@@ -154,11 +155,7 @@ internal partial class MigrationStartupService
 
     private static class EnumerableHelper
     {
-        public static void Each<T>(IEnumerable<T> items, Action<T> action)
-        {
-            foreach (var item in items)
-                action(item);
-        }
+        public static void Each<T>(IEnumerable<T> items, Action<T> action) => items.Each(action);
 
         public static IEnumerable<T[]> Batch<T>(IEnumerable<T> items, int size)
         {
