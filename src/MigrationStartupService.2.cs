@@ -54,15 +54,16 @@ partial class MigrationStartupService : IStartupService
         return;
       SetLastViewedTagSource(migrationInfo, lastViewedTagSourceId);
 
-      // First throws if the list is non-empty but no entry has IsActive set, which stops the
-      // migration.
-      var serverDto = settingsServers.First(s => s.IsActive);
+      // With no entry that has IsActive set, no active server is recorded and every server is
+      // among the other servers.
+      var serverDto = settingsServers.FirstOrDefault(s => s.IsActive);
 
       // Only the first active server is excluded, so any further entries marked active end up in
       // AllOtherServers.
       var allOtherServers = settingsServers.Except(new[] {serverDto}).ToArray();
 
-      settingsData = settingsData.Add(SettingKeys.ActiveServer, serverDto);
+      if (serverDto != null)
+        settingsData = settingsData.Add(SettingKeys.ActiveServer, serverDto);
       settingsData = settingsData.Add(SettingKeys.AllOtherServers, allOtherServers);
     }
   }
@@ -121,7 +122,7 @@ partial class MigrationStartupService : IStartupService
         RandomSequence randomSequence = null;
         var randomSequenceGroupIndex = 0;
 
-        // Only group instance ids that already have a target log index are looked up, so groups
+        // Only group folder ids that already have a target log index are looked up, so groups
         // pointing at unmapped logs get no folder.
         var folderIds = groupsById.Values
           .Where(g => g.FolderId.HasValue)
@@ -168,7 +169,7 @@ partial class MigrationStartupService : IStartupService
       var result = new List<Change>();
       foreach (var sourceFolder in allSourceFolders)
       {
-        // Only folders whose InstanceId is mapped are offered as lookup entries, although every
+        // Only folders whose Color is mapped are offered as lookup entries, although every
         // source folder is attempted.
         TryAddFolder(sourceLogId, sourceFolder.FolderId, mapping, allSourceFolders.Where(f => folderIds.Contains(f.Color)).ToDictionary(f => f.FolderId), result, ref randomSequence, ref randomSequenceGroupIndex);
       }

@@ -47,8 +47,8 @@ internal partial class
     private readonly SourceDatabaseReader sourceDatabaseReader;
 
     /// <summary>
-    /// Percentage threshold kept as a double, so comparisons against computed progress values need
-    /// no integer conversion.
+    /// The timelines' share of the progress, in percent; kept as a double, as the progress reporter
+    /// takes its weight.
     /// </summary>
     private const double percentThreshold = 95d;
 

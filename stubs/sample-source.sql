@@ -63,11 +63,10 @@ INSERT INTO TimeLinePeriod VALUES (11, 6, 'Shared work', NULL, NULL, '2024-03-05
 
 -- User settings.
 CREATE TABLE [Settings] (SettingName NVARCHAR(100), StoredValue NTEXT);
-INSERT INTO [Settings] VALUES ('LastTimerDurations', '25');
+INSERT INTO [Settings] VALUES ('LastTimerDurations', '{"LastWorkTags":["Project A"],"LastWorkNotes":"focus","LastBreakTags":["Break"],"LastBreakNotes":"tea"}');
 INSERT INTO [Settings] VALUES ('LastViewedTagSourceId', '2');
 INSERT INTO [Settings] VALUES ('TagShortcuts', '{"TagGroups":["Project A"],"Notes":"Work","Key":"a"}');
 INSERT INTO [Settings] VALUES ('TagShortcuts', '{"TagGroups":["Meeting","Project A"],"Notes":"Sync","Key":"m"}');
-INSERT INTO [Settings] VALUES ('LastPomodoroTag', '{"LastWorkTags":["Project A"],"LastWorkNotes":"focus","LastBreakTags":["Break"],"LastBreakNotes":"tea"}');
 INSERT INTO [Settings] VALUES ('TimelineRecentSearches', '{"Searches":["report","meeting"]}');
 INSERT INTO [Settings] VALUES ('QuickBooksExportSettings', '{"CompanyFile":"company.qbw","EmployeeName":"Ann"}');
 

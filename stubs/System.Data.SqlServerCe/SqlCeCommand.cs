@@ -16,7 +16,7 @@ namespace System.Data.SqlServerCe
             Parameters = new SqlCeParameterCollection();
         }
 
-        public string CommandText { get; }
+        private string CommandText { get; }
 
         public SqlCeParameterCollection Parameters { get; }
 

@@ -19,8 +19,6 @@ namespace System.Data.SqlServerCe
 
         public int FieldCount => inner.FieldCount;
 
-        public object this[int ordinal] => GetValue(ordinal);
-
         public object this[string name] => GetValue(GetOrdinal(name));
 
         public bool Read()
@@ -35,7 +33,7 @@ namespace System.Data.SqlServerCe
             }
         }
 
-        public int GetOrdinal(string name)
+        private int GetOrdinal(string name)
         {
             for (int i = 0; i < inner.FieldCount; i++)
                 if (string.Equals(inner.GetName(i), name, StringComparison.OrdinalIgnoreCase))

@@ -1,5 +1,5 @@
 // Stand-in for the real System.Data.SqlServerCe assembly, implemented over SQLite (Mono.Data.Sqlite).
-// Rewrites the one construct of the program's SQL that SQLite does not accept:
+// Rewrites the program's SELECT TOP into SQLite's LIMIT:
 //   SELECT TOP n ...  /  SELECT TOP (n) ...   ->   SELECT ... LIMIT n
 
 using System.Text.RegularExpressions;

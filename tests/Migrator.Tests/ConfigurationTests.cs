@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Threading;
 using ManicTime.Client.Win.Migrator.Commands.Migrate;
+using ManicTime.Client.Win.Migrator.Infrastructure;
+using Oblatix.ManicTime.Shared;
 using Xunit;
 
 namespace Migrator.Tests
@@ -38,7 +41,7 @@ namespace Migrator.Tests
         public void AWrongOrMissingPasswordStopsBeforeTheCopy()
         {
             var dataFolder = TestFolder.Create();
-            Sqlite.CreateSample(Path.Combine(dataFolder, "ManicTime.sdf"), "CREATE TABLE __SqlCePassword (Password NVARCHAR); INSERT INTO __SqlCePassword VALUES ('secret');");
+            Sqlite.CreateSample(Path.Combine(dataFolder, "ManicTime.sdf"), "CREATE TABLE __SqlCePassword (Password NVARCHAR); INSERT INTO __SqlCePassword VALUES ('p;w''d');");
 
             Assert.Equal(1, Program.Run("serviceInstall", "--data-dir", dataFolder));
             var (exitCode, output) = Program.RunWithOutput("serviceInstall", "--data-dir", dataFolder, "--password", "wrong");
@@ -46,34 +49,57 @@ namespace Migrator.Tests
             Assert.Equal(1, exitCode);
             Assert.Contains(" - ERROR: The specified password does not match the database password.", output);
             Assert.False(Directory.Exists(Path.Combine(dataFolder, "Temp")));
-            Assert.Equal(0, Program.Run("serviceInstall", "--data-dir", dataFolder, "--password", "secret"));
+            Assert.Equal(0, Program.Run("serviceInstall", "--data-dir", dataFolder, "--password", "p;w'd"));
+            Assert.True(File.Exists(Path.Combine(dataFolder, "ManicTimeCore.db")));
         }
 
         [Fact]
-        public void ProgressAddsTheStepsByTheirSharesAndPrintsEachWholePercentOnce()
+        public void CancellingDuringTheMigrationKeepsTheSourceAndMovesNoTarget()
         {
-            var progressReport = new ProgressReport();
-            var copy = progressReport.GetReporter(200, 5);
-            var migration = progressReport.GetReporter(4, 95);
+            var dataFolder = TestFolder.Create();
+            var source = Sqlite.CreateSample(Path.Combine(dataFolder, "ManicTime.sdf"));
             var console = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(output);
-            try
+            using (var cancellation = new CancellationTokenSource())
             {
-                copy(100);
-                copy(100);
-                copy(500);
-                migration(2);
-                migration(-1);
-                progressReport.ReportCompleted();
-            }
-            finally
-            {
-                Console.SetOut(console);
+                // Cancels when the first timeline's progress is printed, past the copy's share.
+                Console.SetOut(new CancellingWriter(cancellation, ManicTimeConstants.DatabaseCopyProgressWeight));
+                MigrationResult.Completed = false;
+                int exitCode;
+                try
+                {
+                    exitCode = ApplicationConfigurator.StartApp(new[] { "serviceInstall", "--data-dir", dataFolder }, cancellation.Token).Result;
+                }
+                finally
+                {
+                    Console.SetOut(console);
+                }
+
+                Assert.True(cancellation.IsCancellationRequested);
+                Assert.Equal(1, exitCode);
             }
 
-            var lines = output.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
-            Assert.Equal(new[] { "PROGRESS: 2", "PROGRESS: 5", "PROGRESS: 52", "PROGRESS: 5", "PROGRESS: 100" }, Array.ConvertAll(lines, line => line.Substring(22)));
+            Assert.True(File.Exists(source));
+            Assert.False(File.Exists(Path.Combine(dataFolder, "ManicTimeCore.db")));
+        }
+
+        private sealed class CancellingWriter : StringWriter
+        {
+            private readonly CancellationTokenSource cancellation;
+            private readonly double copyShare;
+
+            public CancellingWriter(CancellationTokenSource cancellation, double copyShare)
+            {
+                this.cancellation = cancellation;
+                this.copyShare = copyShare;
+            }
+
+            public override void WriteLine(string value)
+            {
+                base.WriteLine(value);
+                var progress = value.IndexOf("PROGRESS: ", StringComparison.Ordinal);
+                if (progress >= 0 && int.Parse(value.Substring(progress + 10)) > copyShare)
+                    cancellation.Cancel();
+            }
         }
     }
 }

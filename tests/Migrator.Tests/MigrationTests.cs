@@ -26,9 +26,9 @@ namespace Migrator.Tests
         public string Target { get; }
 
         public JObject[] Documents(string collection) =>
-            Sqlite.Query(Target, $"select Json from Documents where Collection = '{collection}' order by rowid").Select(row => JObject.Parse((string)row[0])).ToArray();
+            Sqlite.Query(Target, "select Json from Documents where Collection = @p0 order by rowid", collection).Select(row => JObject.Parse((string)row[0])).ToArray();
 
-        public JToken Setting(string key) => JToken.Parse((string)Sqlite.Scalar(Target, $"select Value from Settings where Key = '{key}'"));
+        public JToken Setting(string key) => JToken.Parse((string)Sqlite.Scalar(Target, "select Value from Settings where Key = @p0", key));
 
         public JObject[] Changes(string changeLogKey) =>
             Sqlite.Query(Target, $"select c.EntityName, c.EntityId, cast(t.Content as text) from [Changes_{changeLogKey}] c join [Content_{changeLogKey}] t on t.Id = c.ContentId order by c.LocalSequence")
@@ -55,12 +55,13 @@ namespace Migrator.Tests
             Assert.Equal("INFO: Migration started.", messages.First());
             Assert.Equal(new[] { "INFO: Migration ended.", "INFO: Source database removed.", "INFO: Migration finished." }, messages.Skip(messages.Length - 3));
             var progress = messages.Where(m => m.StartsWith("PROGRESS: ")).Select(m => int.Parse(m.Substring(10))).ToArray();
-            Assert.Equal(progress.OrderBy(p => p), progress);
-            Assert.Equal(100, progress.Last());
+            // The copy's share, then the timelines' share in six steps, each whole percent printed once.
+            Assert.Equal(new[] { 5, 20, 36, 52, 68, 84, 100 }, progress);
 
             Assert.False(File.Exists(Path.Combine(migration.DataFolder, "ManicTime.sdf")));
             Assert.True(File.Exists(migration.Target));
             Assert.Single(Directory.GetFiles(Path.Combine(migration.DataFolder, "Temp"), "ManicTime.sdf.*.tmp"));
+            Assert.Equal(new[] { "Logs", "ManicTimeCore.db", "Temp" }, Directory.GetFileSystemEntries(migration.DataFolder).Select(Path.GetFileName).OrderBy(name => name, StringComparer.Ordinal));
         }
 
         [Fact]
@@ -97,7 +98,8 @@ namespace Migrator.Tests
         {
             Assert.Equal(new[] { "a", "m" }, migration.Setting("#20465").Select(s => (string)s["Key"]));
             Assert.Equal("pinned", (string)migration.Setting("#20365")[0]["Notes"]);
-            Assert.Equal(25, (int)migration.Setting("ActiveTag"));
+            // The sample's LastTimerDurations setting holds no number, so no ActiveTag is written.
+            Assert.Null(Sqlite.Scalar(migration.Target, "select Value from Settings where Key = 'ActiveTag'"));
             var activeServer = migration.Setting("ActiveServer");
             Assert.Equal("Team server", (string)activeServer["Name"]);
             Assert.NotEqual("token-1", (string)activeServer["AuthenticationToken"]);
@@ -119,7 +121,9 @@ namespace Migrator.Tests
             Assert.Equal("Stopwatch", (string)migration.Documents("LastActiveTagController").Single()["ControllerName"]);
             Assert.Equal("weekly", (string)migration.Documents("LastStopwatchTag").Single()["Notes"]);
             Assert.Equal("00:25:00", (string)migration.Documents("LastTimerDurations").Single()["DurationList"][0]["Value"]);
-            Assert.Equal("tea", (string)migration.Documents("LastPomodoroTag").Single()["BreakTag"]["Notes"]);
+            var pomodoro = migration.Documents("LastPomodoroTag").Single();
+            Assert.Equal(new[] { "Project A", "Break" }, new[] { (string)pomodoro["WorkTag"]["Tags"][0], (string)pomodoro["BreakTag"]["Tags"][0] });
+            Assert.Equal("tea", (string)pomodoro["BreakTag"]["Notes"]);
         }
 
         [Fact]
@@ -164,6 +168,20 @@ namespace Migrator.Tests
             var target = Path.Combine(dataFolder, "ManicTimeCore.db");
             Assert.Equal(new object[] { "TextPair" }, Sqlite.Query(target, "select distinct Collection from Documents").Select(row => row[0]));
             Assert.Equal(0L, Sqlite.Scalar(target, "select count(*) from Settings"));
+        }
+
+        [Fact]
+        public void ASourceWhoseServersAreAllInactiveMigratesWithNoActiveServer()
+        {
+            var dataFolder = TestFolder.Create();
+            Sqlite.CreateSample(Path.Combine(dataFolder, "ManicTime.sdf"), "UPDATE [Servers] SET ServerStatus = 'Inactive';");
+
+            Assert.Equal(0, Program.Run("serviceInstall", "--data-dir", dataFolder));
+
+            var target = Path.Combine(dataFolder, "ManicTimeCore.db");
+            Assert.Null(Sqlite.Scalar(target, "select Value from Settings where Key = 'ActiveServer'"));
+            var otherServers = JArray.Parse((string)Sqlite.Scalar(target, "select Value from Settings where Key = 'AllOtherServers'"));
+            Assert.Equal(new[] { "Team server", "Old server" }, otherServers.Select(s => (string)s["Name"]));
         }
 
         [Fact]

@@ -78,20 +78,27 @@ namespace Migrator.Tests
             }
         }
 
-        public static List<object[]> Query(string path, string sql)
+        /// <summary>
+        /// The values are passed as the parameters @p0, @p1, ... in their order.
+        /// </summary>
+        public static List<object[]> Query(string path, string sql, params object[] values)
         {
             var rows = new List<object[]>();
             using (var connection = new SqliteConnection($"Data Source={path};Version=3;FailIfMissing=True"))
             {
                 connection.Open();
                 using (var command = new SqliteCommand(sql, connection))
-                using (var reader = command.ExecuteReader())
                 {
-                    while (reader.Read())
+                    for (var i = 0; i < values.Length; i++)
+                        command.Parameters.AddWithValue("@p" + i, values[i]);
+                    using (var reader = command.ExecuteReader())
                     {
-                        var row = new object[reader.FieldCount];
-                        reader.GetValues(row);
-                        rows.Add(row);
+                        while (reader.Read())
+                        {
+                            var row = new object[reader.FieldCount];
+                            reader.GetValues(row);
+                            rows.Add(row);
+                        }
                     }
                 }
             }
@@ -99,9 +106,9 @@ namespace Migrator.Tests
             return rows;
         }
 
-        public static object Scalar(string path, string sql)
+        public static object Scalar(string path, string sql, params object[] values)
         {
-            var rows = Query(path, sql);
+            var rows = Query(path, sql, values);
             return rows.Count == 0 ? null : rows[0][0];
         }
     }

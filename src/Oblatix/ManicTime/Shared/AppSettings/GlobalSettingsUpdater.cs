@@ -6,8 +6,8 @@ using System.Threading.Tasks;
 namespace Oblatix.ManicTime.Shared.AppSettings
 {
     /// <summary>
-    /// Collects setting changes; SaveAsync writes them to the data folder and into the running
-    /// settings. Changes not saved before Dispose are dropped.
+    /// Collects setting changes; SaveAsync hands them on into the running settings. Changes not
+    /// saved before Dispose are dropped.
     /// </summary>
     public sealed class GlobalSettingsUpdater : IDisposable
     {

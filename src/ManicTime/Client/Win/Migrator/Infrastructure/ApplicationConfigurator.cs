@@ -44,13 +44,13 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure
 
          Logger.Configure(logsFolder, profiler);
 
-         var settings = GlobalAppSettings.WithSavedValues(new DynamicSettings()
+         var settings = new DynamicSettings()
             .Set(ManicTimeConstants.LocalDataFolderPropertyName, dataFolder)
             .Set(ManicTimeConstants.TempDataFolderPropertyName, tempFolder)
             .Set(ManicTimeConstants.LogsFolderPropertyName, logsFolder)
             .Set(ManicTimeConstants.ProfilerPropertyName, profiler)
             .Set(ManicTimeConstants.DatabasePasswordPropertyName, password)
-            .Set(ManicTimeConstants.DatabaseFileNamePropertyName, sourceDatabaseFile));
+            .Set(ManicTimeConstants.DatabaseFileNamePropertyName, sourceDatabaseFile);
          var settingsSource = new MigratorSettingsSourceSource(settings);
 
          var serviceLocator = new ApplicationConfigurator()

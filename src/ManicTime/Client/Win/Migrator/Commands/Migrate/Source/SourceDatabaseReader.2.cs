@@ -10,6 +10,7 @@ using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Server;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBooks;
 using Newtonsoft.Json;
+using Oblatix.ManicTime.Shared.Database;
 using ManicTime.Client.Win.Migrator.Infrastructure;
 using Logging = Oblatix.ManicTime.Client.Win.Logging;
 
@@ -18,7 +19,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
     public partial class SourceDatabaseReader
     {
         /// <summary>
-        /// Returns null when no 'LastPomodoroTag' row exists; otherwise the stored JSON text is
+        /// Returns null when no 'LastTimerDurations' row exists; otherwise the stored JSON text is
         /// turned into the result object by Json.NET.
         /// </summary>
         public SourceLastPomodoroTag GetLastPomodoroTag(CancellationToken cancellationToken)
@@ -32,7 +33,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 // than once.
                 var storedValueData =
                     connection.ExecuteScalar<string>(
-                        @"SELECT TOP 1 [StoredValue] FROM [Settings] WHERE [SettingName] ='LastPomodoroTag'");
+                        @"SELECT TOP 1 [StoredValue] FROM [Settings] WHERE [SettingName] ='LastTimerDurations'");
                 if (storedValueData != null)
                     return JsonConvert.DeserializeObject<SourceLastPomodoroTag>(storedValueData);
             }
@@ -117,7 +118,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         }
 
         /// <summary>
-        /// Reads the same Groups table as GetTimelines, so each group row yields both a timeline
+        /// Reads the same Groups table as ReadGroupTimelines, so each group row yields both a timeline
         /// and a tag source document. GroupID becomes the tag source name.
         /// </summary>
         public IEnumerable<SourceTagSourceInstanceDocument> GetTagSourceInstanceDocuments(CancellationToken cancellationToken)

@@ -1,8 +1,8 @@
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
     /// <summary>
-    /// Immutable snapshot of one folder row; every field is set once in the constructor and exposed
-    /// read-only.
+    /// Snapshot of one folder row; the constructor sets its fields, Key and the values other readers
+    /// fill can be set later.
     /// </summary>
     public class SourceFolder
     {

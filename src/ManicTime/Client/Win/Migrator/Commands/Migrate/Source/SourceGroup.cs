@@ -1,8 +1,8 @@
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
     /// <summary>
-    /// Immutable snapshot of one group row; every value is fixed at construction. FolderId is null
-    /// when the group sits in no folder.
+    /// Snapshot of one group row; Key and the values other readers fill can be set after
+    /// construction. FolderId is null when the group sits in no folder.
     /// </summary>
     public class SourceGroup
     {

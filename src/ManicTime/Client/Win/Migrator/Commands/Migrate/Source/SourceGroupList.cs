@@ -1,17 +1,17 @@
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
     /// <summary>
-    /// Immutable snapshot of a group list. Color may be null, meaning the list has no colour value
+    /// Snapshot of a group list; other readers fill its settable values. Color may be null, meaning the list has no colour value
     /// of its own.
     /// </summary>
     public class SourceGroupList
     {
         #region SourceGroupList
 
-        private int _groupListId;
+        private readonly int _groupListId;
         private readonly bool _deleteWhenNotUsed;
         private readonly int? _color;
-        private int[] _groupIds;
+        private readonly int[] _groupIds;
 
         public int GroupListId => _groupListId;
         public bool DeleteWhenNotUsed => _deleteWhenNotUsed;

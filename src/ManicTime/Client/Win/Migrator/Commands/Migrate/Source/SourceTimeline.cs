@@ -3,7 +3,7 @@ using System;
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
     /// <summary>
-    /// Immutable snapshot of one timeline row. The constructor does no validation: any string may
+    /// Snapshot of one timeline row; other readers fill its settable values. The constructor does no validation: any string may
     /// be null and the integers may hold any value.
     /// </summary>
     public class SourceTimeline

@@ -1,7 +1,7 @@
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource
 {
     /// <summary>
-    /// Settings for a server tag source; only the server identifier is carried.
+    /// Settings for a server tag source; the server identifier and the planner it belongs to are carried.
     /// </summary>
     public class SourceServerTagSourceSettings
     {

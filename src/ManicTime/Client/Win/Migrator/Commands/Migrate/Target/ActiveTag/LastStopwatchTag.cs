@@ -3,8 +3,8 @@ using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.ActiveTag;
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag
 {
     /// <summary>
-    /// Adds no members; a separate type lets the stopwatch tag be configured and stored as its own
-    /// document.
+    /// Adds only a conversion from the source tag; a separate type lets the stopwatch tag be configured
+    /// and stored as its own document.
     /// </summary>
     public class LastStopwatchTag : TagNoteCombination
     {
