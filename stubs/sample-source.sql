@@ -39,6 +39,8 @@ INSERT INTO TimeLineGroup VALUES (10, 'Meeting', 6710886, NULL, NULL, 3, NULL, '
 CREATE TABLE TimeLineGroupList (Id INT, Name NVARCHAR(200), ShowTimer BIT, GroupListType INT, SummaryGranularity INT);
 INSERT INTO TimeLineGroupList VALUES (1, 'Project A, Meeting', 1, 0, 1);
 INSERT INTO TimeLineGroupList VALUES (2, 'Project A', 0, 0, 1);
+-- 3 shows no group.
+INSERT INTO TimeLineGroupList VALUES (3, 'Nothing shown', 0, 0, 1);
 CREATE TABLE TimeLineGroupShown (TimeLineGroupListId INT, TimeLineGroupId INT, OrderIndex INT);
 INSERT INTO TimeLineGroupShown VALUES (1, 9, 0);
 INSERT INTO TimeLineGroupShown VALUES (1, 10, 1);
@@ -58,6 +60,7 @@ INSERT INTO TimeLinePeriod VALUES (7, 3, 'Report', 8, NULL, '2024-03-05 09:30:00
     '<Data><RelatedActivityId>5</RelatedActivityId><TimeSpanValue>00:20:00</TimeSpanValue></Data>');
 INSERT INTO TimeLinePeriod VALUES (8, 4, 'Planning', NULL, 1, '2024-03-05 09:00:00', 60, '2024-03-05 11:00:00', 60, NULL);
 INSERT INTO TimeLinePeriod VALUES (9, 4, 'Writing', NULL, 2, '2024-03-05 13:00:00', 60, '2024-03-05 14:00:00', 60, NULL);
+INSERT INTO TimeLinePeriod VALUES (12, 4, 'Reading', NULL, 3, '2024-03-05 16:00:00', 60, '2024-03-05 17:00:00', 60, NULL);
 INSERT INTO TimeLinePeriod VALUES (10, 5, 'Standup', NULL, NULL, '2024-03-05 09:00:00', 60, '2024-03-05 09:15:00', 60, NULL);
 INSERT INTO TimeLinePeriod VALUES (11, 6, 'Shared work', NULL, NULL, '2024-03-05 15:00:00', 60, '2024-03-05 16:00:00', 60, NULL);
 
@@ -114,4 +117,6 @@ INSERT INTO TagSourceCache VALUES (4, '{"Tags":[{"Tags":["billing"],"TagCount":2
 
 CREATE TABLE PluginData_FreshBooks (ClassId NVARCHAR(100), [Key] NVARCHAR(200), Document NTEXT);
 INSERT INTO PluginData_FreshBooks VALUES ('DailyTimeEntryPerProject', 'DailyTimeEntryPerProject/2024-03-05/42', '{"PluginOwnedTimeEntryIds":["entry-1","entry-2"],"Index":"2024-03-05/42"}');
+-- An entry whose document was never written.
+INSERT INTO PluginData_FreshBooks VALUES ('DailyTimeEntryPerProject', 'DailyTimeEntryPerProject/2024-03-06/42', NULL);
 INSERT INTO PluginData_FreshBooks VALUES ('Settings', 'Settings', '{}');

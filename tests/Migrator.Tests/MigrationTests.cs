@@ -74,8 +74,10 @@ namespace Migrator.Tests
             Assert.Equal("team.example.test:team-key", (string)timelines[5]["SourceAddress"]);
 
             var tags = migration.Changes("Tags/4");
-            Assert.Equal(new[] { "Folder", "Group", "Group", "GroupList", "Activity", "GroupList", "Activity" }, tags.Select(c => (string)c["Entity"]));
+            Assert.Equal(new[] { "Folder", "Group", "Group", "GroupList", "Activity", "GroupList", "Activity", "GroupList", "Activity" }, tags.Select(c => (string)c["Entity"]));
             Assert.Equal(new[] { 2, 3 }, tags[3]["Values"]["GroupIds"].Values<int>());
+            // A group list that shows no group is migrated with none.
+            Assert.Empty(tags[7]["Values"]["GroupIds"]);
             Assert.Equal(1, (int)tags[1]["Values"]["FolderId"]);
             Assert.Equal("Planning", (string)tags[4]["Values"]["Name"]);
             Assert.Equal(4, (int)tags[4]["Values"]["GroupListId"]);
@@ -88,9 +90,9 @@ namespace Migrator.Tests
             Assert.Equal("notepad.exe", (string)applications.Last()["Values"]["Name"]);
 
             Assert.Equal(new object[] { "Tags/4", "GroupList", "2,3", 4L, 4L }, Sqlite.Query(migration.Target, "select * from EntityKeys where EntityName = 'GroupList'")[0]);
-            Assert.Equal(7L, Sqlite.Scalar(migration.Target, "select Value from TimelineDbSequence where Id = 'Tags/4.EntityId'"));
+            Assert.Equal(9L, Sqlite.Scalar(migration.Target, "select Value from TimelineDbSequence where Id = 'Tags/4.EntityId'"));
             var tagsLog = migration.Documents("ChangeLogDto")[3];
-            Assert.Equal(new[] { 1, 7, 7 }, new[] { (int)tagsLog["FirstSequence"], (int)tagsLog["LastSequence"], (int)tagsLog["Version"] });
+            Assert.Equal(new[] { 1, 9, 9 }, new[] { (int)tagsLog["FirstSequence"], (int)tagsLog["LastSequence"], (int)tagsLog["Version"] });
         }
 
         [Fact]
@@ -142,7 +144,8 @@ namespace Migrator.Tests
             var instances = migration.Documents("TagSourceInstanceDocument");
             // The server tag source of another planner and the one without a timeline are left out.
             Assert.Equal(new[] { "Issue tracker", "Invoices", "Team tags" }, instances.Select(i => (string)i["Name"]));
-            Assert.Equal("2024-03-05/42", (string)instances[1]["Settings"]["Documents"][0]["Index"]);
+            // The FreshBooks entry whose document is null is left out.
+            Assert.Equal("2024-03-05/42", (string)instances[1]["Settings"]["Documents"].Single()["Index"]);
             Assert.Equal("", (string)instances[2]["Settings"]["ServerAddress"]);
 
             var caches = migration.Documents("TagCombinationLists");

@@ -65,10 +65,11 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure
 
       public ApplicationConfigurator WithAssembly(Assembly assembly)
       {
-         // Adding an assembly that is already in the list throws.
-         if (applicationAssemblies.Contains(assembly))
+         // Adding an assembly after Configure throws; one already in the list is not added again.
+         if (isConfigured)
             throw new InvalidOperationException(string.Format("Application is already configured, please add Assemblies and Instances before calling Configure in the ApplicationConfigurator", assembly));
-         applicationAssemblies.Add(assembly);
+         if (!applicationAssemblies.Contains(assembly))
+            applicationAssemblies.Add(assembly);
          return this;
       }
 

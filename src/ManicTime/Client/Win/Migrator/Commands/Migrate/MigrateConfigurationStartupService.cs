@@ -127,6 +127,8 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
 
                 MigratorLogger.Log(new ConsoleEntry.Info(Resources.LogMigrationEnded));
 
+                if (File.Exists(_targetDatabasePath))
+                    File.Delete(_targetDatabasePath);
                 File.Move(_targetBackupDatabasePath, _targetDatabasePath);
 
                 if (string.IsNullOrEmpty((string)appSettings.GetValue(ManicTimeConstants.DatabaseFileNamePropertyName)))

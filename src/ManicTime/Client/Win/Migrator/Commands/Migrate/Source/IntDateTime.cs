@@ -8,19 +8,19 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
     /// </summary>
     public class IntDateTime
     {
-        public IntDateTime(int indexDateOffset, DateTime startTime, int endTimeIndex, DateTime endTime, string caption)
+        public IntDateTime(int indexDateOffset, DateTime startTime, DateTime endTime, DateTime indexDate, string caption)
         {
             IndexDateOffset = indexDateOffset;
             StartTime = startTime;
-            EndTimeIndex = endTimeIndex;
             EndTime = endTime;
+            IndexDate = indexDate;
             Caption = caption;
         }
 
         public int IndexDateOffset { get; }
         public DateTime StartTime { get; }
-        public int EndTimeIndex { get; }
         public DateTime EndTime { get; }
+        public DateTime IndexDate { get; }
         public string Caption { get; }
     }
 }

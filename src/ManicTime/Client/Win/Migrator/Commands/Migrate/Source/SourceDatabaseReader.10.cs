@@ -68,9 +68,8 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 cancellationToken.ThrowIfCancellationRequested();
                 using (var connection = GetHealthyConnection(cancellationToken))
                 {
-                    // Only Definition is selected, yet the loop below also reads row[1].
                     var commandText =
-                        @"SELECT Definition 
+                        @"SELECT Definition, Data
                         FROM TagSource ts
                         WHERE (ts.ProviderType = 'LocalAppUsageV4' OR ts.ProviderType = 'LocalActivityMonitor')";
                     var rows = SqlCeExecutor.ExecuteReader(connection, commandText);

@@ -16,7 +16,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 		{
 			using (JobReporter.StartPhase("Reading source groups"))
 			using (var connection = OpenConnection(cancellationToken))
-				foreach (object[] row in connection.ExecuteQuery("SELECT Id, Name, ColorValue FROM TimeLineGroup"))
+				foreach (object[] row in connection.ExecuteQuery("SELECT Id, Name, ColorValue FROM TimeLineGroup").Where(row => names.Contains((string) row[1])))
 					yield return new SourceGroup((int) row[0], (string) row[1], (int?) row[2]);
 		}
 
@@ -51,7 +51,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 						(bool) row[2],
 						(SourceGroupListType) (int) row[3],
 						(SourceTimeLineGranularity) (int) row[4],
-						groupTags[(int) row[0]]);
+						groupTags.TryGetValue((int) row[0], out var groupIds) ? groupIds : new int[0]);
 				}
 			}
 		}
@@ -78,7 +78,7 @@ WHERE Id IN (SELECT TimeLinePeriodId FROM TimeLineGroupValue WHERE TimeLineGroup
 							(string) row[1],
 							(int?) row[2],
 							(int?) row[3],
-							new IntDateTime((int) row[4], (DateTime) row[5], (int) row[6], (DateTime) row[7], (string) row[8]));
+							new IntDateTime((int) row[4], (DateTime) row[5], (DateTime) row[6], (DateTime) row[7], (string) row[8]));
 					}
 				}
 				finally

@@ -101,12 +101,12 @@ ORDER BY T1, T2, TimelineAssemblyRecords DESC";
                     var query = $@"
 ---------------------------------------- timeline
 SELECT
-    DAY(tlA.Time)  AS T1,
-    MONTH(tlC.Time) AS T2,
+    DAY(DATEADD(S, tlA.Time, '1970-01-01'))  AS T1,
+    MONTH(DATEADD(S, tlA.Time, '1970-01-01')) AS T2,
     COUNT(*) AS Rows,
     COUNT(*) AS Days
 FROM Timeline tlA
-GROUP BY DAY(DATEADD(S, tlA.Time, '1970-01-01')), MONTH(DATEADD(S, tlC.Time, '1970-01-01'))
+GROUP BY DAY(DATEADD(S, tlA.Time, '1970-01-01')), MONTH(DATEADD(S, tlA.Time, '1970-01-01'))
 -- no union
 ORDER BY T1, T2";
 

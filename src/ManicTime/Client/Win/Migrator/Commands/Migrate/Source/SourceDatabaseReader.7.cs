@@ -65,10 +65,12 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         /// <param name="cancellationToken">Token for cancelling asynchronous invoking of queries</param>
         public IEnumerable<SourceDbStatistics> GetDatabaseStatistics (CancellationToken cancellationToken)
         {
-            // This aggregate query has no group by, so it returns exactly one row, even when the
-            // tables are empty.
-            const string command = @"select min(o.StartDate) MinDate, max(o.EndDate) MaxDate, sum(t.Duration) TotalDuration, sum(t.SensitiveDuration) TotalSensitiveDuration, count(t.id) GroupCount, sum(ts.ActivityCount) TimeSheetActivityCount, sum(ts.TagCount) TimeSheetTagCount from TimeLine t
-                                                        join TimeSheet ts on ts.Date = t.StartDate inner join TimeRange o on o.Scale = 1 and o.TypeId = 99";
+            // Each table is aggregated on its own, so no row is counted twice; each aggregate has no
+            // group by, so the query returns exactly one row, even when the tables are empty.
+            const string command = @"select o.MinDate, o.MaxDate, t.TotalDuration, t.TotalSensitiveDuration, t.GroupCount, ts.TimeSheetActivityCount, ts.TimeSheetTagCount
+                                                        from (select coalesce(sum(Duration), 0) TotalDuration, coalesce(sum(SensitiveDuration), 0) TotalSensitiveDuration, count(id) GroupCount from TimeLine) t
+                                                        cross join (select coalesce(sum(ActivityCount), 0) TimeSheetActivityCount, coalesce(sum(TagCount), 0) TimeSheetTagCount from TimeSheet where Date in (select StartDate from TimeLine)) ts
+                                                        cross join (select min(StartDate) MinDate, max(EndDate) MaxDate from TimeRange where Scale = 1 and TypeId = 99) o";
             using (ActivityScope.Start(nameof(GetDatabaseStatistics), null))
             {
                 cancellationToken.ThrowIfCancellationRequested();
@@ -77,12 +79,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                     foreach (var row in CommandHelpers.ExecuteRows(connection, command))
                     {
                         cancellationToken.ThrowIfCancellationRequested();
-                        // The casts assume every aggregate is non-null. On an empty join, min, max
-                        // and sum return DBNull, and the casts throw InvalidCastException.
+                        // Sums of no rows come back as 0; min and max of no rows come back as null.
                         yield return new SourceDbStatistics
                         {
-                            MinDate = (DateTime) row[0],
-                            MaxDate = (DateTime) row[1],
+                            MinDate = (DateTime?) row[0],
+                            MaxDate = (DateTime?) row[1],
                             TotalDuration = (long) row[2],
                             TotalSensitiveDuration = (long) row[3],
                             GroupCount = (int) row[4],
@@ -116,9 +117,8 @@ group by ts.GroupName, ts.GroupId order by RecentCount desc";
                     foreach (var row in CommandHelpers.ExecuteRows(connection, command))
                     {
                         cancellationToken.ThrowIfCancellationRequested();
-                        // MaxDateWithDisplayName is DBNull for a group with no display names, and
-                        // the DateTime cast then throws. Sums over all-null columns behave the
-                        // same way.
+                        // MaxDateWithDisplayName is null for a group with no display names. Sums
+                        // over all-null columns are null too, and their casts throw.
                         yield return new SourceDbStatisticsGroup
                         {
                             GroupName = (string) row[0],
@@ -126,7 +126,7 @@ group by ts.GroupName, ts.GroupId order by RecentCount desc";
                             RecentCount = (int) row[2],
                             SensitiveDuration = (long) row[3],
                             DisplayNameCount = (int) row[4],
-                            MaxDateWithDisplayName = (DateTime) row[5],
+                            MaxDateWithDisplayName = (DateTime?) row[5],
                             FileSize = (long) row[6]
                         };
                     }

@@ -383,9 +383,9 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 					if (rowReader.MoveNext())
 					{
 						object[] row = rowReader.Current;
-						// Unlike server documents, the JSON column may be null here; it goes
-						// through the nullable converter before deserializing.
-						SourceFreshBooksDailyTimeEntryPerProjectDocument entry = JsonConvert.DeserializeObject<SourceFreshBooksDailyTimeEntryPerProjectDocument>(NullableValueConverter.Convert(row[0], null), JsonSettingsFactory.Create());
+						// Unlike server documents, the JSON column may be null here; a null one
+						// reads as an empty document.
+						SourceFreshBooksDailyTimeEntryPerProjectDocument entry = JsonConvert.DeserializeObject<SourceFreshBooksDailyTimeEntryPerProjectDocument>(NullableValueConverter.Convert(row[0], "{}"), JsonSettingsFactory.Create());
 						entry.ClassId = NullableValueConverter.Convert(row[1], null);
 						entry.Document = NullableValueConverter.Convert(row[2], null);
 						currentEntry = entry;

@@ -251,6 +251,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         public FreshBooksDailyTimeEntryPerProjectDocument[] GetFreshBooksDailyTimeEntryPerProjects(CancellationToken cancellationToken)
         {
             return GetFreshBooksDailyTimeEntryPerProjectDocuments(cancellationToken)
+                .Where(row => row.Document != null)
                 .Select(row => JsonConvert.DeserializeObject<FreshBooksDailyTimeEntryPerProjectDocument>(row.Document, JsonSettingsFactory.Create()))
                 .ToArray();
         }

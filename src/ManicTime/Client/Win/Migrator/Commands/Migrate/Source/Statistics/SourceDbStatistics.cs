@@ -11,8 +11,8 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics
         public string Title { get; set; }
         public string Group { get; set; }
         public int Index { get; set; }
-        public DateTime MinDate { get; set; }
-        public DateTime MaxDate { get; set; }
+        public DateTime? MinDate { get; set; }
+        public DateTime? MaxDate { get; set; }
         public long TotalDuration { get; set; }
         public long TotalSensitiveDuration { get; set; }
         public int GroupCount { get; set; }

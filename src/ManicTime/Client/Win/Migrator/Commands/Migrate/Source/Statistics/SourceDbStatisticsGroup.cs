@@ -12,7 +12,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics
         public int RecentCount { get; set; }
         public long SensitiveDuration { get; set; }
         public int DisplayNameCount { get; set; }
-        public DateTime MaxDateWithDisplayName { get; set; }
+        public DateTime? MaxDateWithDisplayName { get; set; }
         public long FileSize { get; set; }
     }
 }

@@ -145,9 +145,9 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
             int value,
             CancellationToken cancellationToken)
         {
-            // An existing sequence row is left unchanged; the value is written only when this
-            // lookup returns 0, so a name that is already present keeps its stored value.
-            var existResult = await transaction.UpdateScalarAsync("select Id from TimelineDbSequence where Id = @name"
+            // An existing sequence row is set to the value; the update changes no row when the
+            // name is missing.
+            var existResult = await transaction.UpdateScalarAsync("update TimelineDbSequence set Value = @value where Id = @name"
                 , new[]
                 {
                     DbQueryParameter.Create("name", name),
