@@ -54,8 +54,7 @@ internal partial class MigrationStartupService : IStartupService
                 sourceCount,
                 StateCodeProvider.GetFactor(3) * sourceCount / targetCount);
 
-            var store = await ChangeKeyBuilder2.GetChangeLogAsync(
-                targetCoreDatabase,
+            var store = await targetCoreDatabase.GetChangeLogAsync(
                 transaction,
                 TimelineKeyMapper.GetKey(timeline),
                 cancelToken)
@@ -72,7 +71,7 @@ internal partial class MigrationStartupService : IStartupService
             var countMap = new Dictionary<string, int>();
             context.ChangeCount = 0;
             context.bytesWritten = 0;
-            context.EntityKeys = EntityKeyFactory2.Create();
+            context.EntityKeys = new List<EntityKeyItem>();
             Action<Change> changeAction = context.EnqueueChange;
 
             var defaultKeyChanges = AddDefaultKeys(

@@ -124,7 +124,7 @@ internal partial class MigrationStartupService : IStartupService
                 continue;
 
             if (activity.GroupListId.HasValue &&
-                ProcessActivity(
+                TryAddGroupList(
                     timelineKey,
                     schema,
                     activity.GroupListId.Value,
@@ -169,7 +169,7 @@ internal partial class MigrationStartupService : IStartupService
         return changes.ToArray();
     }
 
-    private bool ProcessActivity(
+    private bool TryAddGroupList(
         string timelineKey,
         ChangeLogSchema schema,
         int groupListId,
@@ -286,7 +286,7 @@ internal partial class MigrationStartupService : IStartupService
     }
 
     /// <summary>
-    /// A group list's key is its group ids, written as ProcessActivity joins them ("7,9").
+    /// A group list's key is its group ids, written as TryAddGroupList joins them ("7,9").
     /// </summary>
     private static string SerializeValue(object key)
     {

@@ -125,11 +125,6 @@ internal partial class MigrationStartupService
         public static EntityKeyItem Create(Change change, ChangeLogSchema schema) => CreateEntityKey(change, schema);
     }
 
-    private static class EntityKeyFactory2
-    {
-        public static List<EntityKeyItem> Create() => new List<EntityKeyItem>();
-    }
-
     private static class EntityKeyItemsFactory
     {
         /// <summary>
@@ -195,12 +190,6 @@ internal partial class MigrationStartupService
     private static class ChangeTaskRunner
     {
         public static Task Run(Func<Task> work, CancellationToken cancellationToken) => Task.Run(work, cancellationToken);
-    }
-
-    private static class ChangeKeyBuilder2
-    {
-        public static Task<SqlChangeLog> GetChangeLogAsync(TargetCoreDatabase database, IDatabaseTransaction transaction, string changeLogKey, CancellationToken cancellationToken) =>
-            database.GetChangeLogAsync(transaction, changeLogKey, cancellationToken);
     }
 
     private static class ChangeLogIdProvider

@@ -8,6 +8,4 @@ internal static class StateCodeProvider
     public static int GetFactor(int value) => value;
 
     public static int GetCode(int value) => value;
-
-    public static int daw(int value) => value;
 }

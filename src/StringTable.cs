@@ -5,6 +5,4 @@
 internal static class StringTable
 {
     public static string Get(int id) => "#" + id;
-
-    public static string dat(int id) => Get(id);
 }

@@ -124,7 +124,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 				// Reuse this instance only when it is still fresh (-2) and asked for on the thread
 				// that created it; any other call gets a new enumerator in state 0, so two loops
 				// over one sequence never share connection or cursor.
-				if (state == -2 && startVersion == Environment.CurrentManagedThreadId)
+				if (state == -2 && threadId == Environment.CurrentManagedThreadId)
 				{
 					state = 0;
 					enumerator = this;

@@ -9,12 +9,12 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
     {
         public IEnumerable<SourceGroup> ReadGroups(CancellationToken cancellationToken, params int[] versions)
         {
-            using (ActivityScope.Start(StringTable.dat(22903), null))
+            using (ActivityScope.Start(StringTable.Get(22903), null))
             {
                 using (var connection = ConnectionFactory.Open(this, cancellationToken))
                 {
                     cancellationToken.ThrowIfCancellationRequested();
-                    var query = QueryBuilder.Build(StringTable.dat(22884), string.Join(StringTable.dat(20205), versions), StringTable.dat(22915));
+                    var query = QueryBuilder.Build(StringTable.Get(22884), string.Join(StringTable.Get(20205), versions), StringTable.Get(22915));
                     foreach (var row in CommandCreator.Create(connection, query, Array.Empty<KeyValuePair<string, object>>()))
                     {
                         cancellationToken.ThrowIfCancellationRequested();
@@ -23,13 +23,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                             ValueConverter.Convert(row[0]),
                             NullableValueConverter.Convert(row[1], null),
                             ValueConverter.Convert(row[2]),
-                            azm.grx(row[StateCodeProvider.daw(6)]),
-                            azm.grx(row[StateCodeProvider.daw(15)]),
-                            DbValueReader.Read(row[StateCodeProvider.daw(14)]),
-                            NullableValueConverter.Convert(row[StateCodeProvider.daw(16)], null),
-                            NullableValueConverter.Convert(row[StateCodeProvider.daw(12)], null),
-                            DateValueReader.gsb(row[StateCodeProvider.daw(34)]),
-                            DateValueReader.gsb(row[StateCodeProvider.daw(35)])
+                            (byte[])row[StateCodeProvider.Get(6)],
+                            (byte[])row[StateCodeProvider.Get(15)],
+                            DbValueReader.Read(row[StateCodeProvider.Get(14)]),
+                            NullableValueConverter.Convert(row[StateCodeProvider.Get(16)], null),
+                            NullableValueConverter.Convert(row[StateCodeProvider.Get(12)], null),
+                            Convert.ToBoolean(row[StateCodeProvider.Get(34)]),
+                            Convert.ToBoolean(row[StateCodeProvider.Get(35)])
                         );
                     }
                 }
@@ -38,12 +38,12 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
         public IEnumerable<SourceFolder> ReadFolders(CancellationToken cancellationToken, params string[] folderNames)
         {
-            using (ActivityScope.Start(StringTable.dat(23006), null))
+            using (ActivityScope.Start(StringTable.Get(23006), null))
             {
                 using (var connection = ConnectionFactory.Open(this, cancellationToken))
                 {
                     cancellationToken.ThrowIfCancellationRequested();
-                    var query = QueryBuilder.Build(StringTable.dat(22975), string.Join(StringTable.dat(20205), folderNames.Select(DelegateCache.Instance.NormalizeName)), StringTable.dat(22915));
+                    var query = QueryBuilder.Build(StringTable.Get(22975), string.Join(StringTable.Get(20205), folderNames.Select(SqlTextLiteral.Quote)), StringTable.Get(22915));
                     foreach (var row in CommandCreator.Create(connection, query, Array.Empty<KeyValuePair<string, object>>()))
                     {
                         cancellationToken.ThrowIfCancellationRequested();
@@ -52,7 +52,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                             ValueConverter.Convert(row[0]),
                             NullableValueConverter.Convert(row[1], null),
                             ValueConverter.Convert(row[2]),
-                            NullableValueConverter.Convert(row[StateCodeProvider.daw(6)], null)
+                            NullableValueConverter.Convert(row[StateCodeProvider.Get(6)], null)
                         );
                     }
                 }
@@ -61,12 +61,12 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
         public IEnumerable<SourceGroup> ReadObsoleteGroups(CancellationToken cancellationToken, params string[] names)
         {
-            using (ActivityScope.Start(StringTable.dat(22903), null))
+            using (ActivityScope.Start(StringTable.Get(22903), null))
             {
                 using (var connection = ConnectionFactory.Open(this, cancellationToken))
                 {
                     cancellationToken.ThrowIfCancellationRequested();
-                    var query = QueryBuilder.Build(StringTable.dat(22681), string.Join(StringTable.dat(20205), names.Select(DelegateCache.Instance.NormalizePath)), StringTable.dat(22915));
+                    var query = QueryBuilder.Build(StringTable.Get(22681), string.Join(StringTable.Get(20205), names.Select(SqlTextLiteral.QuotePath)), StringTable.Get(22915));
                     foreach (var row in CommandCreator.Create(connection, query, Array.Empty<KeyValuePair<string, object>>()))
                     {
                         cancellationToken.ThrowIfCancellationRequested();
@@ -75,13 +75,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                             ValueConverter.Convert(row[0]),
                             NullableValueConverter.Convert(row[1], null),
                             ValueConverter.Convert(row[2]),
-                            azm.grx(row[StateCodeProvider.daw(6)]),
-                            azm.grx(row[StateCodeProvider.daw(15)]),
-                            DbValueReader.Read(row[StateCodeProvider.daw(14)]),
-                            NullableValueConverter.Convert(row[StateCodeProvider.daw(16)], null),
-                            NullableValueConverter.Convert(row[StateCodeProvider.daw(12)], null),
-                            DateValueReader.gsb(row[StateCodeProvider.daw(34)]),
-                            DateValueReader.gsb(row[StateCodeProvider.daw(35)])
+                            (byte[])row[StateCodeProvider.Get(6)],
+                            (byte[])row[StateCodeProvider.Get(15)],
+                            DbValueReader.Read(row[StateCodeProvider.Get(14)]),
+                            NullableValueConverter.Convert(row[StateCodeProvider.Get(16)], null),
+                            NullableValueConverter.Convert(row[StateCodeProvider.Get(12)], null),
+                            Convert.ToBoolean(row[StateCodeProvider.Get(34)]),
+                            Convert.ToBoolean(row[StateCodeProvider.Get(35)])
                         );
                     }
                 }

@@ -80,26 +80,14 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             public static string Read(object value) => value is byte[] bytes ? Encoding.UTF8.GetString(bytes) : (string)value;
         }
 
-        internal static class azm
+        internal static class SqlTextLiteral
         {
-            public static byte[] grx(object value) => (byte[])value;
-        }
-
-        internal static class DateValueReader
-        {
-            public static bool gsb(object value) => value != null && System.Convert.ToBoolean(value);
-        }
-
-        internal sealed class DelegateCache
-        {
-            public static readonly DelegateCache Instance = new DelegateCache();
-
             /// <summary>
             /// The name as a quoted SQL text literal.
             /// </summary>
-            public string NormalizeName(string name) => "'" + name.Replace("'", "''") + "'";
+            public static string Quote(string name) => "'" + name.Replace("'", "''") + "'";
 
-            public string NormalizePath(string path) => NormalizeName(path.Replace('\\', '/'));
+            public static string QuotePath(string path) => Quote(path.Replace('\\', '/'));
         }
     }
 }

@@ -14,7 +14,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 		{
 			private int state;
 			private SourceServerDocument current;
-			private int startVersion;
+			private int threadId;
 			public SourceDatabaseReader Owner;
 			private CancellationToken cancelSignal;
 			public CancellationToken CancelSignal;
@@ -25,7 +25,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 			public ServerDocumentEnumerator(int state)
 			{
 				this.state = state;
-				startVersion = Environment.CurrentManagedThreadId;
+				threadId = Environment.CurrentManagedThreadId;
 			}
 
 			void IDisposable.Dispose()
