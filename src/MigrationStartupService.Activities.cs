@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -37,7 +38,7 @@ internal partial class MigrationStartupService : IStartupService
 
             MigrationLogWriter.Write(
                 StringTable.Get(19843),
-                ObjectKeyProvider.GetValue(TypeKeyProvider.GetValue(TimelineKeyResolver.GetKey(timeline))));
+                timeline.Key);
 
             // With no source activities there is nothing to migrate and the caller receives null
             // instead of a tuple; no change log is fetched or created.
@@ -49,14 +50,13 @@ internal partial class MigrationStartupService : IStartupService
             // The third argument scales the progress step by the ratio of source to target counts,
             // for example a factor of 2, 100 source and 50 target rows gives 2 * 100 / 50 = 4;
             // targetCount must not be zero here.
-            context.ProgressCallback = SequenceBatcher.Create(
-                progressReport,
+            context.ProgressCallback = progressReport.GetReporter(
                 sourceCount,
-                StateCodeProvider.GetFactor(3) * sourceCount / targetCount);
+                StateCodeProvider.Get(3) * sourceCount / targetCount);
 
             var store = await targetCoreDatabase.GetChangeLogAsync(
                 transaction,
-                TimelineKeyMapper.GetKey(timeline),
+                timeline.ChangeLog.Key,
                 cancelToken)
                 .ConfigureAwait(false);
 
@@ -66,8 +66,8 @@ internal partial class MigrationStartupService : IStartupService
             var entityIdMap = new Dictionary<int, int>();
             var entityKeyMap = new Dictionary<int, int>();
             var nameById = new Dictionary<int, string>();
-            context.Changes = EntityIndexFactory.Create();
-            var activityIdMap = NameIndexWrapper.Create(NameIndexFactory.Create());
+            context.Changes = new ConcurrentQueue<Change>();
+            var activityIdMap = new Dictionary<string, int>();
             var countMap = new Dictionary<string, int>();
             context.ChangeCount = 0;
             context.bytesWritten = 0;
@@ -75,8 +75,8 @@ internal partial class MigrationStartupService : IStartupService
             Action<Change> changeAction = context.EnqueueChange;
 
             var defaultKeyChanges = AddDefaultKeys(
-                SourceTimelineKeyProvider.GetKey(sourceTimeline),
-                TimelineKeyResolver.GetKey(timeline),
+                sourceTimeline.Key,
+                timeline.Key,
                 activityIds,
                 entityIdMap,
                 nameById,
@@ -92,11 +92,11 @@ internal partial class MigrationStartupService : IStartupService
             var batchCount = (defaultKeyChanges.Any())
                 ? defaultKeyChanges.Max(c => c.InternalVersion) : 0;
 
-            EnumerableHelper.Each(defaultKeyChanges, changeAction);
+            defaultKeyChanges.Each(changeAction);
 
             var activityKeyChanges = AddActivityKeys(
-                SourceTimelineKeyProvider.GetKey(sourceTimeline),
-                SourceTimelineIdProvider.GetId(sourceTimeline),
+                sourceTimeline.Key,
+                sourceTimeline.TimelineId,
                 activityIds,
                 lastSequence,
                 batchCount,
@@ -114,7 +114,7 @@ internal partial class MigrationStartupService : IStartupService
             batchCount = (activityKeyChanges.Any())
                 ? activityKeyChanges.Max(c => c.InternalVersion) : batchCount;
 
-            EnumerableHelper.Each(activityKeyChanges, changeAction);
+            activityKeyChanges.Each(changeAction);
 
             var changeScope = ActivityScope.Begin(StringTable.Get(19896), null);
             Task pending = null;
@@ -122,11 +122,10 @@ internal partial class MigrationStartupService : IStartupService
             try
             {
                 var activityBatches = EnumerableHelper.Batch(
-                    ActivityBatchSource.Read(
-                        sourceDatabaseReader,
-                        SourceTimelineIdProvider.GetId(sourceTimeline),
+                    sourceDatabaseReader.GetSourceActivities(
+                        sourceTimeline.TimelineId,
                         cancelToken),
-                    StateCodeProvider.GetCode(17));
+                    StateCodeProvider.Get(17));
 
                 foreach (var activities in activityBatches)
                 {
@@ -140,8 +139,8 @@ internal partial class MigrationStartupService : IStartupService
                     using (ActivityScope.Begin(StringTable.Get(19882), null))
                     {
                         var activityChanges = AddActivities(
-                            SourceTimelineKeyProvider.GetKey(sourceTimeline),
-                            TimelineKeyResolver.GetKey(timeline),
+                            sourceTimeline.Key,
+                            timeline.Key,
                             activities,
                             activityIds,
                             entityIdMap,
@@ -161,7 +160,7 @@ internal partial class MigrationStartupService : IStartupService
                         lastSequence = activityChanges.Last().Id;
                         batchCount = activityChanges.Max(c => c.InternalVersion);
 
-                        EnumerableHelper.Each(activityChanges, changeAction);
+                        activityChanges.Each(changeAction);
                     }
 
                     using (ActivityScope.Begin(StringTable.Get(19804), null))
@@ -178,7 +177,7 @@ internal partial class MigrationStartupService : IStartupService
                     // The flush delegate is created once and cached on the context, so every batch
                     // reuses the same delegate; this task is only awaited at the top of the next
                     // iteration or after the loop.
-                    pending = ChangeTaskRunner.Run(
+                    pending = Task.Run(
                         context.Flush ?? (context.Flush = context.MigrateChangeLogAsync),
                         cancelToken);
 
@@ -204,23 +203,23 @@ internal partial class MigrationStartupService : IStartupService
 
             using (ActivityScope.Begin(StringTable.Get(19943), null))
             {
-                var savedCounts = await TimelineUpdater.SaveChangesAsync(
+                var savedCounts = await TimelineUpdater.UpdateAsync(
                     this,
                     transaction,
                     context.Changes,
                     context.ChangeCount,
-                    ChangeLogIdProvider.GetId(context.Store),
-                    KeyStringFormatter.Format(ChangeLogKeyProvider.GetChangeLog(context.Store)),
+                    context.Store.Id,
+                    context.Store.Key,
                     true,
                     cancelToken)
                     .ConfigureAwait(false);
 
                 // ChangeCount is replaced by the count reported by the save, and only a positive
                 // value triggers the final query.
-                context.ChangeCount = TupleConverter.GetValue(savedCounts);
+                context.ChangeCount = savedCounts.Item1;
             }
 
-            ChangeIndexSynchronizer.Complete(context.ProgressCallback, sourceCount);
+            context.ProgressCallback(sourceCount);
 
             // The change log is rewritten only when at least one change received a sequence id,
             // covering the range from firstSequence to lastSequence at version batchCount.
@@ -229,17 +228,16 @@ internal partial class MigrationStartupService : IStartupService
                 var changeLog = ChangeLogWriter.Write(
                     ChangeLogBuilder.Build(
                         ChangeLogMerger.Merge(
-                            ChangeLogKeyProvider.GetChangeLog(context.Store),
+                            context.Store,
                             firstSequence,
                             lastSequence,
                             null),
                         batchCount),
-                    ChangeLogIdProvider.GetId(context.Store));
+                    context.Store.Id);
 
                 // The store is replaced with the saved change log, so the final query and the
                 // returned tuple use its updated key.
-                context.Store = await ChangeLogDeleter.SaveAsync(
-                    targetCoreDatabase,
+                context.Store = await targetCoreDatabase.UpdateChangeLogAsync(
                     transaction,
                     changeLog,
                     cancelToken)
@@ -253,7 +251,7 @@ internal partial class MigrationStartupService : IStartupService
                     transaction,
                     QueryBuilder.Build(
                         StringTable.Get(19789),
-                        KeyStringFormatter.Format(ChangeLogKeyProvider.GetChangeLog(context.Store)),
+                        context.Store.Key,
                         StringTable.Get(19835)),
                     context.ChangeCount,
                     cancelToken)
@@ -261,8 +259,8 @@ internal partial class MigrationStartupService : IStartupService
             }
 
             return Tuple.Create(
-                ChangeLogKeyProvider.GetChangeLog(context.Store),
-                EntityKeyItemsFactory.ToArray(context.EntityKeys));
+                (ChangeLog)context.Store,
+                context.EntityKeys.Where(item => item != null).ToArray());
         }
     }
 }

@@ -18,8 +18,7 @@ internal partial class MigrationStartupService : IStartupService
     {
         internal bool IsActivityIdValid(SourceActivity activity)
         {
-            int? id = ActivityKeyProvider.GetKey(activity);
-            return NullableHelper.HasValue(ref id);
+            return activity.GroupId.HasValue;
         }
 
         /// <summary>
@@ -28,19 +27,17 @@ internal partial class MigrationStartupService : IStartupService
         /// </summary>
         internal int GetActivityStatus(SourceActivity activity)
         {
-            int? id = ActivityKeyProvider.GetKey(activity);
-            return ValueUnwrapper.GetValue(ref id);
+            return activity.GroupId.Value;
         }
 
         internal IEnumerable<int> GetGroupIds(SourceGroupList groups)
         {
-            return IdListBuilder.Build(groups);
+            return groups.GroupIds;
         }
 
         internal bool IsGroupIdValid(SourceGroup group)
         {
-            int? id = GroupKeyProvider.GetKey(group);
-            return NullableHelper.HasValue(ref id);
+            return group.FolderId.HasValue;
         }
 
         /// <summary>
@@ -49,8 +46,7 @@ internal partial class MigrationStartupService : IStartupService
         /// </summary>
         internal int GetGroupStatus(SourceGroup group)
         {
-            int? id = GroupKeyProvider.GetKey(group);
-            return ValueUnwrapper.GetValue(ref id);
+            return group.FolderId.Value;
         }
 
         /// <summary>
@@ -59,7 +55,7 @@ internal partial class MigrationStartupService : IStartupService
         /// </summary>
         internal int GetTimelineStatus(SourceTimeline timeline)
         {
-            return TextComparer.AreEqual(TimelineTypeProvider.GetTypeName(timeline), StringTable.Get(20060))
+            return string.Equals(timeline.TypeName, StringTable.Get(20060))
                 ? StateCodeProvider.Get(0)
                 : StateCodeProvider.Get(4);
         }
@@ -70,7 +66,7 @@ internal partial class MigrationStartupService : IStartupService
         /// </summary>
         internal int GetTimelineChangeLogStatus(SourceTimeline timeline)
         {
-            return TextComparer.AreEqual(SourceTimelineKeyProvider.GetKey(timeline), ObjectKeyProvider.GetKey(TypeKeyProvider.GetKey(ChangeLogSchemas.Application)))
+            return string.Equals(timeline.Key, ChangeLogSchemas.Application.TimelineType.Key)
                 ? StateCodeProvider.Get(0)
                 : StateCodeProvider.Get(4);
         }
@@ -118,8 +114,8 @@ internal partial class MigrationStartupService : IStartupService
             Changes.Enqueue(change);
             // Only activity changes get an entity key entry; every change is still queued for the
             // update.
-            if (EntityTypeMatcher.Matches(EntityKeyFactory.GetEntityType(change), EntityTypes.Activity))
-                EntityKeys.Add(EntityKeyItemFactory.Create(change, TimelineKeyResolver.Resolve(Context.Timeline)));
+            if (change.EntityName == EntityTypes.Activity)
+                EntityKeys.Add(CreateEntityKey(change, ChangeLogSchemas.Get(Context.Timeline.SchemaName)));
         }
 
         internal async Task MigrateChangeLogAsync()
@@ -131,19 +127,19 @@ internal partial class MigrationStartupService : IStartupService
                         Context.Transaction,
                         Changes,
                         ChangeCount,
-                        ChangeLogIdProvider.GetId(Store),
-                        KeyStringFormatter.Format(ChangeLogKeyProvider.GetKey(Store)),
+                        Store.Id,
+                        Store.Key,
                         false,
                         Context.CancelToken)
                     .ConfigureAwait(false);
                 // The returned tuple replaces ChangeCount and its other value is added to
                 // bytesWritten, so the count reflects what the update reports and the byte total
                 // keeps growing across calls.
-                ChangeCount = TupleConverter.Convert(result);
-                bytesWritten += TupleValueReader.Read(result);
+                ChangeCount = result.Item1;
+                bytesWritten += result.Item2;
                 // Progress is reported with the running byte total, not the amount from this call
                 // alone.
-                ChangeIndexSynchronizer.Synchronize(ProgressCallback, bytesWritten);
+                ProgressCallback(bytesWritten);
             }
         }
     }

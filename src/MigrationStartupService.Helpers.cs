@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using ManicTime.Client.Win.Migrator.Commands.Migrate;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core;
 using ManicTime.Client.Win.Migrator.Infrastructure;
@@ -17,8 +16,8 @@ using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
 using Shared.Storage.Timelines.ChangeLogs.Schema;
 
 /// <summary>
-/// The batch path of MigrateActivitiesAsync and its context: the helpers they call under their
-/// several names, each doing its step through the same methods the timeline migration uses.
+/// The batch path of MigrateActivitiesAsync and its context: the steps they call, each doing its
+/// work through the same methods the timeline migration uses.
 /// </summary>
 internal partial class MigrationStartupService
 {
@@ -39,119 +38,8 @@ internal partial class MigrationStartupService
 
     private static RandomSequence ToRandomSequence(int? value) => value.HasValue ? new RandomSequence(value.Value) : null;
 
-    private static class ActivityKeyProvider
-    {
-        public static int? GetKey(SourceActivity activity) => activity.GroupId;
-    }
-
-    private static class GroupKeyProvider
-    {
-        public static int? GetKey(SourceGroup group) => group.FolderId;
-    }
-
-    private static class NullableHelper
-    {
-        public static bool HasValue(ref int? value) => value.HasValue;
-    }
-
-    private static class ValueUnwrapper
-    {
-        public static int GetValue(ref int? value) => value.Value;
-    }
-
-    private static class IdListBuilder
-    {
-        public static IEnumerable<int> Build(SourceGroupList groupList) => groupList.GroupIds;
-    }
-
-    private static class TextComparer
-    {
-        public static bool AreEqual(string first, string second) => string.Equals(first, second, StringComparison.Ordinal);
-    }
-
-    private static class TimelineTypeProvider
-    {
-        public static string GetTypeName(SourceTimeline timeline) => timeline.TypeName;
-    }
-
-    private static class SourceTimelineKeyProvider
-    {
-        public static string GetKey(SourceTimeline timeline) => timeline.Key;
-    }
-
-    private static class SourceTimelineIdProvider
-    {
-        public static int GetId(SourceTimeline timeline) => timeline.TimelineId;
-    }
-
-    private static class TimelineKeyResolver
-    {
-        public static string GetKey(Timeline timeline) => timeline.Key;
-
-        public static ChangeLogSchema Resolve(Timeline timeline) => ChangeLogSchemas.Get(timeline.SchemaName);
-    }
-
-    private static class TimelineKeyMapper
-    {
-        public static string GetKey(Timeline timeline) => timeline.ChangeLog.Key;
-    }
-
-    private static class TypeKeyProvider
-    {
-        public static string GetValue(string key) => key;
-
-        public static TimelineType GetKey(ChangeLogSchema schema) => schema.TimelineType;
-    }
-
-    private static class ObjectKeyProvider
-    {
-        public static string GetValue(string value) => value;
-
-        public static string GetKey(TimelineType timelineType) => timelineType.Key;
-    }
-
-    private static class EntityKeyFactory
-    {
-        public static string GetEntityType(Change change) => change.EntityName;
-    }
-
-    private static class EntityTypeMatcher
-    {
-        public static bool Matches(string entityType, string expected) => entityType == expected;
-    }
-
-    private static class EntityKeyItemFactory
-    {
-        public static EntityKeyItem Create(Change change, ChangeLogSchema schema) => CreateEntityKey(change, schema);
-    }
-
-    private static class EntityKeyItemsFactory
-    {
-        /// <summary>
-        /// Changes without a key give no entry.
-        /// </summary>
-        public static EntityKeyItem[] ToArray(List<EntityKeyItem> items) => items.Where(item => item != null).ToArray();
-    }
-
-    private static class EntityIndexFactory
-    {
-        public static ConcurrentQueue<Change> Create() => new ConcurrentQueue<Change>();
-    }
-
-    private static class NameIndexFactory
-    {
-        public static Dictionary<string, int> Create() => new Dictionary<string, int>();
-    }
-
-    private static class NameIndexWrapper
-    {
-        public static Dictionary<string, int> Create(Dictionary<string, int> index) => index;
-    }
-
     private static class EnumerableHelper
     {
-        public static void Each<T>(IEnumerable<T> items, Action<T> action) => items.Each(action);
-
         public static IEnumerable<T[]> Batch<T>(IEnumerable<T> items, int size)
         {
             var batch = new List<T>(size);
@@ -168,59 +56,6 @@ internal partial class MigrationStartupService
             if (batch.Count > 0)
                 yield return batch.ToArray();
         }
-    }
-
-    private static class ActivityBatchSource
-    {
-        public static IEnumerable<SourceActivity> Read(SourceDatabaseReader reader, int timelineId, CancellationToken cancellationToken) => reader.GetSourceActivities(timelineId, cancellationToken);
-    }
-
-    private static class SequenceBatcher
-    {
-        public static Action<long> Create(ProgressReport progressReport, int total, int share) => progressReport.GetReporter(total, share);
-    }
-
-    private static class ChangeIndexSynchronizer
-    {
-        public static void Synchronize(Action<long> progress, long value) => progress(value);
-
-        public static void Complete(Action<long> progress, long total) => progress(total);
-    }
-
-    private static class ChangeTaskRunner
-    {
-        public static Task Run(Func<Task> work, CancellationToken cancellationToken) => Task.Run(work, cancellationToken);
-    }
-
-    private static class ChangeLogIdProvider
-    {
-        public static int GetId(SqlChangeLog changeLog) => changeLog.Id;
-    }
-
-    private static class ChangeLogKeyProvider
-    {
-        public static string GetKey(SqlChangeLog changeLog) => changeLog.Key;
-
-        public static ChangeLog GetChangeLog(SqlChangeLog changeLog) => changeLog;
-    }
-
-    private static class KeyStringFormatter
-    {
-        public static string Format(string changeLogKey) => changeLogKey;
-
-        public static string Format(ChangeLog changeLog) => changeLog.Key;
-    }
-
-    private static class TupleConverter
-    {
-        public static int Convert(Tuple<int, int> counts) => counts.Item1;
-
-        public static int GetValue(Tuple<int, int> counts) => counts.Item1;
-    }
-
-    private static class TupleValueReader
-    {
-        public static int Read(Tuple<int, int> counts) => counts.Item2;
     }
 
     private static class TimelineUpdater
@@ -240,9 +75,6 @@ internal partial class MigrationStartupService
 
             return Tuple.Create(changeCount, bytesWritten);
         }
-
-        public static Task<Tuple<int, int>> SaveChangesAsync(MigrationStartupService owner, IDatabaseTransaction transaction, ConcurrentQueue<Change> changes, int changeCount, int changeLogId, string changeLogKey, bool isLast, CancellationToken cancellationToken) =>
-            UpdateAsync(owner, transaction, changes, changeCount, changeLogId, changeLogKey, isLast, cancellationToken);
     }
 
     private static class ChangeLogMerger
@@ -276,12 +108,6 @@ internal partial class MigrationStartupService
             sqlChangeLog.Id = changeLogId;
             return sqlChangeLog;
         }
-    }
-
-    private static class ChangeLogDeleter
-    {
-        public static Task<SqlChangeLog> SaveAsync(TargetCoreDatabase database, IDatabaseTransaction transaction, SqlChangeLog changeLog, CancellationToken cancellationToken) =>
-            database.UpdateChangeLogAsync(transaction, changeLog, cancellationToken);
     }
 
     private static class ChangeLogReaderFactory

@@ -4,8 +4,4 @@
 internal static class StateCodeProvider
 {
     public static int Get(int value) => value;
-
-    public static int GetFactor(int value) => value;
-
-    public static int GetCode(int value) => value;
 }
