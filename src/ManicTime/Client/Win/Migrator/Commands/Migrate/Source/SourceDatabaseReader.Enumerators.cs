@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data.SqlServerCe;
 using System.Threading;
+using ManicTime.Client.Win.Migrator.Infrastructure;
 using Autofac;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBooks;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.RecentSearch;
@@ -34,10 +35,10 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 							// Each state is set right after its resource is acquired, so if the
 							// next step throws, Dispose releases exactly what already exists.
 							state = -3;
-							connection = ConnectionFactory.Open(Owner, cancelSignal);
+							connection = Owner.OpenConnection(cancelSignal);
 							state = -4;
 							string sql = StringTable.Get(20995);
-							rowEnumerator = RowEnumeratorFactory.Create(CommandCreator.Create(connection, sql, Array.Empty<KeyValuePair<string, object>>()));
+							rowEnumerator = connection.ExecuteQuery(sql).GetEnumerator();
 							state = -5;
 							break;
 						case 1:
@@ -55,7 +56,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 						// Row layout: column 0 holds the document's JSON, column 1 a value stored
 						// on the document separately from that JSON.
 						SourceServerDocument document = JsonConvert.DeserializeObject<SourceServerDocument>(JsonStringReader.Read(row[0]), JsonSettingsFactory.Create());
-						document.DocumentId = ValueConverter.Convert(row[1]);
+						document.DocumentId = Convert.ToInt32(row[1]);
 						current = document;
 						state = 1;
 						return true;
@@ -208,10 +209,10 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 							cancelToken.ThrowIfCancellationRequested();
 							pendingDisposable = ActivityScope.Start(StringTable.Get(20982), null);
 							state = -3;
-							connection = ConnectionFactory.Open(reader, cancelToken);
+							connection = reader.OpenConnection(cancelToken);
 							state = -4;
 							string sql = StringTable.Get(20895);
-							rowReader = RowEnumeratorFactory.Create(CommandCreator.Create(connection, sql, Array.Empty<KeyValuePair<string, object>>()));
+							rowReader = connection.ExecuteQuery(sql).GetEnumerator();
 							state = -5;
 							break;
 						case 1:
@@ -227,9 +228,9 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 						SourceTimelineShare share = new SourceTimelineShare();
 						// Columns 0 to 2 are always converted; columns 3 and 4 may be null in the
 						// database and convert with a null fallback.
-						share.TimelineShareId = ValueConverter.Convert(row[0]);
-						share.CreatedStamp = ValueConverter.Convert(row[1]);
-						share.SyncedStamp = ValueConverter.Convert(row[2]);
+						share.TimelineShareId = Convert.ToInt32(row[0]);
+						share.CreatedStamp = Convert.ToInt32(row[1]);
+						share.SyncedStamp = Convert.ToInt32(row[2]);
 						share.ServerGuid = NullableValueConverter.Convert(row[3], null);
 						share.TimelineName = NullableValueConverter.Convert(row[4], null);
 						currentShare = share;
@@ -367,10 +368,10 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 							cancelToken.ThrowIfCancellationRequested();
 							pendingDisposable = ActivityScope.Start(StringTable.Get(20861), null);
 							state = -3;
-							connection = ConnectionFactory.Open(reader, cancelToken);
+							connection = reader.OpenConnection(cancelToken);
 							state = -4;
 							string sql = StringTable.Get(20743);
-							rowReader = RowEnumeratorFactory.Create(CommandCreator.Create(connection, sql, Array.Empty<KeyValuePair<string, object>>()));
+							rowReader = connection.ExecuteQuery(sql).GetEnumerator();
 							state = -5;
 							break;
 						case 1:

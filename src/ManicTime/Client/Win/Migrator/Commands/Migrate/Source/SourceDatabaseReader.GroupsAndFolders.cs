@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using ManicTime.Client.Win.Migrator.Infrastructure;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -11,18 +12,18 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         {
             using (ActivityScope.Start(StringTable.Get(22903), null))
             {
-                using (var connection = ConnectionFactory.Open(this, cancellationToken))
+                using (var connection = OpenConnection(cancellationToken))
                 {
                     cancellationToken.ThrowIfCancellationRequested();
                     var query = QueryBuilder.Build(StringTable.Get(22884), string.Join(StringTable.Get(20205), versions), StringTable.Get(22915));
-                    foreach (var row in CommandCreator.Create(connection, query, Array.Empty<KeyValuePair<string, object>>()))
+                    foreach (var row in connection.ExecuteQuery(query))
                     {
                         cancellationToken.ThrowIfCancellationRequested();
                         yield return new SourceGroup
                         (
-                            ValueConverter.Convert(row[0]),
+                            Convert.ToInt32(row[0]),
                             NullableValueConverter.Convert(row[1], null),
-                            ValueConverter.Convert(row[2]),
+                            Convert.ToInt32(row[2]),
                             (byte[])row[StateCodeProvider.Get(6)],
                             (byte[])row[StateCodeProvider.Get(15)],
                             DbValueReader.Read(row[StateCodeProvider.Get(14)]),
@@ -40,18 +41,18 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         {
             using (ActivityScope.Start(StringTable.Get(23006), null))
             {
-                using (var connection = ConnectionFactory.Open(this, cancellationToken))
+                using (var connection = OpenConnection(cancellationToken))
                 {
                     cancellationToken.ThrowIfCancellationRequested();
                     var query = QueryBuilder.Build(StringTable.Get(22975), string.Join(StringTable.Get(20205), folderNames.Select(SqlTextLiteral.Quote)), StringTable.Get(22915));
-                    foreach (var row in CommandCreator.Create(connection, query, Array.Empty<KeyValuePair<string, object>>()))
+                    foreach (var row in connection.ExecuteQuery(query))
                     {
                         cancellationToken.ThrowIfCancellationRequested();
                         yield return new SourceFolder
                         (
-                            ValueConverter.Convert(row[0]),
+                            Convert.ToInt32(row[0]),
                             NullableValueConverter.Convert(row[1], null),
-                            ValueConverter.Convert(row[2]),
+                            Convert.ToInt32(row[2]),
                             NullableValueConverter.Convert(row[StateCodeProvider.Get(6)], null)
                         );
                     }
@@ -63,18 +64,18 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         {
             using (ActivityScope.Start(StringTable.Get(22903), null))
             {
-                using (var connection = ConnectionFactory.Open(this, cancellationToken))
+                using (var connection = OpenConnection(cancellationToken))
                 {
                     cancellationToken.ThrowIfCancellationRequested();
                     var query = QueryBuilder.Build(StringTable.Get(22681), string.Join(StringTable.Get(20205), names.Select(SqlTextLiteral.QuotePath)), StringTable.Get(22915));
-                    foreach (var row in CommandCreator.Create(connection, query, Array.Empty<KeyValuePair<string, object>>()))
+                    foreach (var row in connection.ExecuteQuery(query))
                     {
                         cancellationToken.ThrowIfCancellationRequested();
                         yield return new SourceGroup
                         (
-                            ValueConverter.Convert(row[0]),
+                            Convert.ToInt32(row[0]),
                             NullableValueConverter.Convert(row[1], null),
-                            ValueConverter.Convert(row[2]),
+                            Convert.ToInt32(row[2]),
                             (byte[])row[StateCodeProvider.Get(6)],
                             (byte[])row[StateCodeProvider.Get(15)],
                             DbValueReader.Read(row[StateCodeProvider.Get(14)]),

@@ -37,9 +37,9 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 cancellationToken.ThrowIfCancellationRequested();
                 // The using block disposes the connection when enumeration ends, is abandoned, or
                 // throws after cancellation.
-                using (var connection = SourceDbTransaction.Open(this, cancellationToken))
+                using (var connection = OpenConnection(cancellationToken))
                 {
-                    foreach (var row in CommandHelpers.ExecuteRows(connection, command))
+                    foreach (var row in connection.ExecuteQuery(command))
                     {
                         // Cancellation is checked before every row, so a long enumeration stops at
                         // the next row rather than only at the start.
@@ -74,9 +74,9 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             using (ActivityScope.Start(nameof(GetDatabaseStatistics), null))
             {
                 cancellationToken.ThrowIfCancellationRequested();
-                using (var connection = SourceDbTransaction.Open(this, cancellationToken))
+                using (var connection = OpenConnection(cancellationToken))
                 {
-                    foreach (var row in CommandHelpers.ExecuteRows(connection, command))
+                    foreach (var row in connection.ExecuteQuery(command))
                     {
                         cancellationToken.ThrowIfCancellationRequested();
                         // Sums of no rows come back as 0; min and max of no rows come back as null.
@@ -112,9 +112,9 @@ group by ts.GroupName, ts.GroupId order by RecentCount desc";
             using (ActivityScope.Start(nameof(GetRecentGroupStatistics), null))
             {
                 cancellationToken.ThrowIfCancellationRequested();
-                using (var connection = SourceDbTransaction.Open(this, cancellationToken))
+                using (var connection = OpenConnection(cancellationToken))
                 {
-                    foreach (var row in CommandHelpers.ExecuteRows(connection, command))
+                    foreach (var row in connection.ExecuteQuery(command))
                     {
                         cancellationToken.ThrowIfCancellationRequested();
                         // MaxDateWithDisplayName is null for a group with no display names. Sums

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using ManicTime.Client.Win.Migrator.Infrastructure;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
@@ -18,7 +19,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 // Cancellation is checked before the connection opens and again for each row, so a
                 // cancelled caller stops between rows rather than mid-row.
                 cancellationToken.ThrowIfCancellationRequested();
-                using (var connection = ConnectionFactory.OpenConnection(this, cancellationToken))
+                using (var connection = OpenConnection(cancellationToken))
                 {
                     // Aggregates without GROUP BY always return exactly one row. On an empty
                     // Timeline, MIN and MAX come back NULL while the counts are 0. The CASTs give
@@ -32,7 +33,7 @@ SELECT
     CAST(COUNT(DISTINCT(tlA.Time)) as bigint) AS Days
 FROM Timeline tlA
 ";
-                    using (var rows = RowEnumeratorFactory.GetRowEnumerator(CommandCreator.CreateCommand(connection, query, Array.Empty<KeyValuePair<string, object>>())))
+                    using (var rows = connection.ExecuteQuery(query).GetEnumerator())
                     {
                         while (rows.MoveNext())
                         {
@@ -40,8 +41,8 @@ FROM Timeline tlA
                             cancellationToken.ThrowIfCancellationRequested();
                             yield return new SourceDbTopStatistics
                             {
-                                FirstDate = ValueConverter.Convert(row[0]),
-                                LastDate = ValueConverter.Convert(row[1]),
+                                FirstDate = Convert.ToInt32(row[0]),
+                                LastDate = Convert.ToInt32(row[1]),
                                 LastChangeId = NullableValueConverter.Convert(row[2], null),
                                 Rows = DbValueReader.Read(row[3])
                             };
@@ -56,7 +57,7 @@ FROM Timeline tlA
             using (ActivityScope.Start(StringTable.Get(24133), null))
             {
                 cancellationToken.ThrowIfCancellationRequested();
-                using (var connection = ConnectionFactory.OpenConnection(this, cancellationToken))
+                using (var connection = OpenConnection(cancellationToken))
                 {
                     // DATEADD treats Time as seconds since 1970-01-01. For example, Time 86400
                     // gives 1970-01-02, so T1 (day of month) is 2 and T2 (month) is 1. Grouping
@@ -70,7 +71,7 @@ FROM Timeline tlA
 GROUP BY DAY(DATEADD(S, tlA.Time, '1970-01-01')), MONTH(DATEADD(S, tlA.Time, '1970-01-01'))
 ORDER BY T1, T2, TimelineAssemblyRecords DESC";
 
-                    using (var rows = RowEnumeratorFactory.GetRowEnumerator(CommandCreator.CreateCommand(connection, query, Array.Empty<KeyValuePair<string, object>>())))
+                    using (var rows = connection.ExecuteQuery(query).GetEnumerator())
                     {
                         while (rows.MoveNext())
                         {
@@ -78,7 +79,7 @@ ORDER BY T1, T2, TimelineAssemblyRecords DESC";
                             cancellationToken.ThrowIfCancellationRequested();
                             yield return new SourceDbGroupStatistics
                             {
-                                T1 = ValueConverter.Convert(row[0]),
+                                T1 = Convert.ToInt32(row[0]),
                                 T2 = NullableValueConverter.Convert(row[1], null)
                             };
                         }
@@ -96,7 +97,7 @@ ORDER BY T1, T2, TimelineAssemblyRecords DESC";
             using (ActivityScope.Start(StringTable.Get(23940), null))
             {
                 cancellationToken.ThrowIfCancellationRequested();
-                using (var connection = ConnectionFactory.OpenConnection(this, cancellationToken))
+                using (var connection = OpenConnection(cancellationToken))
                 {
                     var query = $@"
 ---------------------------------------- timeline
@@ -110,7 +111,7 @@ GROUP BY DAY(DATEADD(S, tlA.Time, '1970-01-01')), MONTH(DATEADD(S, tlA.Time, '19
 -- no union
 ORDER BY T1, T2";
 
-                    using (var rows = RowEnumeratorFactory.GetRowEnumerator(CommandCreator.CreateCommand(connection, query, Array.Empty<KeyValuePair<string, object>>())))
+                    using (var rows = connection.ExecuteQuery(query).GetEnumerator())
                     {
                         while (rows.MoveNext())
                         {
@@ -118,8 +119,8 @@ ORDER BY T1, T2";
                             cancellationToken.ThrowIfCancellationRequested();
                             yield return new SourceDbGroupStatisticsGroup
                             {
-                                T1 = ValueConverter.Convert(row[0]),
-                                T2 = ValueConverter.Convert(row[1]),
+                                T1 = Convert.ToInt32(row[0]),
+                                T2 = Convert.ToInt32(row[1]),
                                 Rows = DbValueReader.Read(row[2]),
                                 Days = DbValueReader.Read(row[3])
                             };

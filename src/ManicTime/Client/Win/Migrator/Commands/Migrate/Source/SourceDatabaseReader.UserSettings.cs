@@ -23,7 +23,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 // Cancellation is checked only once, before connecting; a read already under way
                 // runs to completion.
                 cancellationToken.ThrowIfCancellationRequested();
-                using (var connection = GetHealthyConnection(cancellationToken))
+                using (var connection = OpenConnection(cancellationToken))
                 {
                     var command = "SELECT * FROM TimeSheet";
                     var rows = SqlCeExecutor.ExecuteReader(connection, command);
@@ -46,7 +46,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             using (ActivityScope.Start(nameof(ReadTagShortcuts), null))
             {
                 cancellationToken.ThrowIfCancellationRequested();
-                using (var connection = GetHealthyConnection(cancellationToken))
+                using (var connection = OpenConnection(cancellationToken))
                 {
                     // Each returned row holds one shortcut serialized as JSON.
                     var command = SourceDatabaseQueryHelper.GetSelectTopNUserSettingValuesCommand(UserSettingsPathMapping.TagShortcutsXmlObjects);
@@ -66,7 +66,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             using (ActivityScope.Start(nameof(ReadTagSourceUserSettings), null))
             {
                 cancellationToken.ThrowIfCancellationRequested();
-                using (var connection = GetHealthyConnection(cancellationToken))
+                using (var connection = OpenConnection(cancellationToken))
                 {
                     var commandText =
                         @"SELECT Definition, Data
