@@ -18,10 +18,9 @@ internal static class TimesheetMigration
         MigrationInfo migrationInfo,
         CancellationToken cancellationToken)
     {
-        Func<SourceTimeSheet, Timesheet> mapper = timesheet => ConvertTimesheet(timesheet, migrationInfo);
         // The whole sequence is materialised here, so every source timesheet is read and converted
         // before this returns.
-        return source.ReadTimeSheets(cancellationToken).Select(mapper).ToArray();
+        return source.ReadTimeSheets(cancellationToken).Select(timesheet => ConvertTimesheet(timesheet, migrationInfo)).ToArray();
     }
 
     private static Timesheet ConvertTimesheet(SourceTimeSheet sourceTimeSheet, MigrationInfo migrationInfo)
@@ -31,9 +30,7 @@ internal static class TimesheetMigration
         // New timesheet can have previously saved state date-range view.
         var stateView = sourceTimeSheet.StateDateRangeViewSave;
         // A missing saved state view gives a date-range type of -1 and null start and end strings.
-        SourceDateRangeType? stateType = stateView == null ? null : (SourceDateRangeType?)stateView.DateRangeType;
-        int? stateTypeValue = stateType.HasValue ? (int)stateType.Value : (int?)null;
-        timesheet.SetStateDateRangeType(stateTypeValue != null ? stateTypeValue.Value : -1);
+        timesheet.SetStateDateRangeType(stateView == null ? -1 : (int)stateView.DateRangeType);
         timesheet.SetStateStart(stateView == null ? null : stateView.From.ToString());
         timesheet.SetStateEnd(stateView == null ? null : stateView.To.ToString());
 
@@ -109,7 +106,6 @@ internal static class TimesheetMigration
         }
 
         var timelineName = parts[1];
-        mapped = timelineName;
 
         // A name that matches a view timeline is rejected here, so the path falls through to the
         // view mapper.
@@ -118,7 +114,7 @@ internal static class TimesheetMigration
             return false;
         }
 
-        mapped = $"rule:{timelineKey}-{mapped}";
+        mapped = $"rule:{timelineKey}-{timelineName}";
         return true;
     }
 

@@ -42,8 +42,8 @@ namespace ManicTime.Client.Win.Migrator
 
          try
          {
-            StartupServiceStartResult resultAsync = await startupServiceController.StartAllAsync(cancellationToken).ConfigureAwait(false);
-            return resultAsync == StartupServiceStartResult.Success ? 0 : 1;
+            StartupServiceStartResult result = await startupServiceController.StartAllAsync(cancellationToken).ConfigureAwait(false);
+            return result == StartupServiceStartResult.Success ? 0 : 1;
          }
          finally
          {

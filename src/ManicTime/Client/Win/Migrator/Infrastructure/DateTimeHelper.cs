@@ -39,7 +39,7 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure
 
         public static string FormatIso8601(this DateTimeOffset time)
         {
-            return time.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss.FFFFFFFK", CultureInfo.InvariantCulture);
+            return time.ToString(IsoDateTimeFormat, CultureInfo.InvariantCulture);
         }
 
         public static string ToSqlString(this DateTime time)
@@ -77,7 +77,7 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure
         {
             // RoundtripKind keeps a trailing Z as Utc and an explicit offset as Local; other
             // strings fall back to a lenient parse, which throws on unparsable input.
-            if (!DateTime.TryParseExact(time, "yyyy'-'MM'-'dd'T'HH':'mm':'ss.FFFFFFFK", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out DateTime result))
+            if (!DateTime.TryParseExact(time, IsoDateTimeFormat, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out DateTime result))
             {
                 return DateTime.Parse(time, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
             }
@@ -87,7 +87,7 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure
 
         public static DateTimeOffset ParseJsonDateTimeOffset(this string time)
         {
-            if (!DateTimeOffset.TryParseExact(time, "yyyy'-'MM'-'dd'T'HH':'mm':'ss.FFFFFFFK", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out DateTimeOffset result))
+            if (!DateTimeOffset.TryParseExact(time, IsoDateTimeFormat, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out DateTimeOffset result))
             {
                 return DateTimeOffset.Parse(time, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
             }
@@ -102,9 +102,9 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure
         /// </summary>
         public static TimeSpan GetDateDuration(this DateTime date, DateTime startTime, DateTime endTime)
         {
-            DateTime dateTime = date.Date;
-            DateTime startTime2 = GetMaxTime(dateTime, startTime);
-            return GetMinTime(dateTime.AddDays(1.0), endTime) - startTime2;
+            DateTime dayStart = date.Date;
+            DateTime durationStart = GetMaxTime(dayStart, startTime);
+            return GetMinTime(dayStart.AddDays(1.0), endTime) - durationStart;
         }
 
         public static IEnumerable<DateTime> GetDatesBetween(DateTime start, DateTime end, DayOfWeek[] daysOfWeek)
@@ -125,19 +125,19 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure
         {
             if (date.DayOfWeek != firstDayOfWeek)
             {
-                int num;
+                int daysBack;
                 // DayOfWeek runs Sunday=0 to Saturday=6. With first day Monday and date Sunday, 7
                 // - (1 - 0) = 6 days back.
                 if (firstDayOfWeek > date.DayOfWeek)
                 {
-                    num = 7 - (int)(firstDayOfWeek - date.DayOfWeek);
+                    daysBack = 7 - (int)(firstDayOfWeek - date.DayOfWeek);
                 }
                 else
                 {
-                    num = (int)date.DayOfWeek - (int)firstDayOfWeek;
+                    daysBack = (int)date.DayOfWeek - (int)firstDayOfWeek;
                 }
 
-                date = date.AddDays(-num);
+                date = date.AddDays(-daysBack);
             }
 
             return date.Date;
