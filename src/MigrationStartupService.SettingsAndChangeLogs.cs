@@ -46,7 +46,7 @@ partial class MigrationStartupService : IStartupService
     using (TimeLogger.Create("Adding " + SettingKeys.ActiveServer + " setting."))
     {
       // Item1 is the last viewed tag source id and Item2 the list of server settings.
-      var activeServer = sourceDatabaseReader.GetActiveServer(Target, migrationInfo, cancellationToken);
+      var activeServer = sourceDatabaseReader.GetActiveServer(protector, migrationInfo, cancellationToken);
       var lastViewedTagSourceId = activeServer.Item1;
       var settingsServers = activeServer.Item2;
       // With no servers nothing is recorded, including the last viewed tag source.

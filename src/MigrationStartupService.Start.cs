@@ -66,7 +66,7 @@ internal partial class MigrationStartupService : IStartupService
         using (Log.StartPerformance("Timelines"))
         {
             var sourceTimelines = OrderTimelines(sourceDatabaseReader.GetSourceTimelines(cancellationToken)).ToArray();
-            var progress = progressReport.GetReporter(sourceTimelines.Length, percentThreshold);
+            var progress = progressReport.GetReporter(sourceTimelines.Length, timelinesProgressShare);
             // Application activity ids are kept across timelines: activities of later timelines
             // refer to them.
             var activityIds = new Dictionary<int, int>();

@@ -41,23 +41,23 @@ internal partial class
     private readonly TagSourceInstanceDatabase tagSourceInstanceDatabase;
     private readonly TagCombinationListDatabase tagCombinationListDatabase;
     /// <summary>
-    /// Named Target because the migration context describes where migrated data is written.
+    /// Protects the secrets, such as server tokens, that the migration writes.
     /// </summary>
-    private readonly MigrationContext Target;
+    private readonly MigrationContext protector;
     private readonly SourceDatabaseReader sourceDatabaseReader;
 
     /// <summary>
     /// The timelines' share of the progress, in percent; kept as a double, as the progress reporter
     /// takes its weight.
     /// </summary>
-    private const double percentThreshold = 95d;
+    private const double timelinesProgressShare = 95d;
 
     public MigrationStartupService(
         MigrateConfiguration configuration,
         SqliteSqlDatabaseProvider sqlDatabaseProvider,
         TargetCoreDatabase newTargetDatabase,
         IDeviceInfoReader deviceInfoReader,
-        ITimelineService sourceTimelineService,
+        ITimelineService timelineService,
         IChangeLogEntityKeyIndexDatabase entityKeyIndexDatabase,
         GlobalAppSettings globalAppSettings,
         ProgressReport progressReport,
@@ -66,14 +66,14 @@ internal partial class
         LastActiveTagDatabase lastActiveTagDatabase,
         RecentSearchesDatabase recentSearchesDatabase,
         QuickBooksSettingsDatabase quickBooksSettingsDatabase,
-        SettingsDatabase sourceDatabase,
+        SettingsDatabase settingsDatabase,
         TagSourceInstanceDatabase tagSourceInstanceDatabase,
         TagCombinationListDatabase tagCombinationListDatabase,
         MigrationContext migrationContext)
     {
         targetCoreDatabase = newTargetDatabase;
         this.deviceInfoReader = deviceInfoReader;
-        timelineService = sourceTimelineService;
+        this.timelineService = timelineService;
         changeLogKeyIndexDatabase = entityKeyIndexDatabase;
         this.globalAppSettings = globalAppSettings;
         this.progressReport = progressReport;
@@ -82,10 +82,10 @@ internal partial class
         this.lastActiveTagDatabase = lastActiveTagDatabase;
         this.recentSearchesDatabase = recentSearchesDatabase;
         this.quickBooksSettingsDatabase = quickBooksSettingsDatabase;
-        settingsDatabase = sourceDatabase;
+        this.settingsDatabase = settingsDatabase;
         this.tagSourceInstanceDatabase = tagSourceInstanceDatabase;
         this.tagCombinationListDatabase = tagCombinationListDatabase;
-        Target = migrationContext;
+        protector = migrationContext;
         this.configuration = configuration;
 
         // The reader is built from the configured source path and password when the service is

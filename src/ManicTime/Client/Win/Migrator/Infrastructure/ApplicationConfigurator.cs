@@ -51,7 +51,7 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure
             .Set(ManicTimeConstants.ProfilerPropertyName, profiler)
             .Set(ManicTimeConstants.DatabasePasswordPropertyName, password)
             .Set(ManicTimeConstants.DatabaseFileNamePropertyName, sourceDatabaseFile);
-         var settingsSource = new MigratorSettingsSourceSource(settings);
+         var settingsSource = new MigratorSettingsSource(settings);
 
          var serviceLocator = new ApplicationConfigurator()
             .WithAssembly(typeof(ApplicationConfigurator).Assembly)

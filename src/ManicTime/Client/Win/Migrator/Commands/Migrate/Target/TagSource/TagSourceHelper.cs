@@ -16,7 +16,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 		{
 			// Each new document is paired with its old instance id so the caller can map old ids
 			// to new ones.
-			return sourceDatabaseReader.ReadTagSourceInstanceDocuments(cancellationToken).WhereNotMigrated(sourceDatabaseReader, migrationInfo, cancellationToken).Select(item => MigrateSettings(item, sourceDatabaseReader, migrationInfo, cancellationToken)).Where(item => item != null).Select(item => new System.Tuple<int, TagSourceInstanceDocument>(item.DocumentId, CreateTagSourceInstanceDocument(item))).ToArray();
+			return sourceDatabaseReader.ReadTagSourceInstanceDocuments(cancellationToken).WhereMigrated(sourceDatabaseReader, migrationInfo, cancellationToken).Select(item => MigrateSettings(item, sourceDatabaseReader, migrationInfo, cancellationToken)).Where(item => item != null).Select(item => new System.Tuple<int, TagSourceInstanceDocument>(item.DocumentId, CreateTagSourceInstanceDocument(item))).ToArray();
 		}
 
 		/// <summary>
@@ -36,7 +36,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 			}
 		}
 
-		private static IEnumerable<SourceTagSourceInstanceDocument> WhereNotMigrated(this IEnumerable<SourceTagSourceInstanceDocument> documents, SourceDatabaseReader sourceDatabaseReader, MigrationInfo migrationInfo, CancellationToken cancellationToken)
+		private static IEnumerable<SourceTagSourceInstanceDocument> WhereMigrated(this IEnumerable<SourceTagSourceInstanceDocument> documents, SourceDatabaseReader sourceDatabaseReader, MigrationInfo migrationInfo, CancellationToken cancellationToken)
 		{
 			foreach (var document in documents)
 			{

@@ -20,17 +20,15 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Plugins.ServerTi
 
             // Exactly three colon-separated parts are required, so an address holding more colons
             // is rejected.
-            var parts = sourceAddress.Split(new char[1] { ':' });
+            var parts = sourceAddress.Split(':');
             if (parts.Length != 3)
                 return false;
 
-            int serverId;
-            if (!int.TryParse(parts[0], out serverId))
+            if (!int.TryParse(parts[0], out var serverId))
                 return false;
 
-            string serverAddress;
             // The server id must be known in the migration info.
-            if (!migrationInfo.ServerTimelineAddresses.TryGetValue(serverId, out serverAddress))
+            if (!migrationInfo.ServerTimelineAddresses.TryGetValue(serverId, out var serverAddress))
                 return false;
 
             var matchKey = parts[1];
@@ -39,7 +37,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Plugins.ServerTi
             timelineKey = matchKey;
 
             // A key already used by a target timeline is skipped so that no duplicate is created.
-            if (migrationInfo.SourceTimelineIdToTargetTimelineMap.Values.Any<ViewTimeline>(viewTimeline => viewTimeline.TimelineKey == matchKey))
+            if (migrationInfo.SourceTimelineIdToTargetTimelineMap.Values.Any(viewTimeline => viewTimeline.TimelineKey == matchKey))
                 return false;
 
             sourceAddress = serverAddress + ":" + timelineKey;

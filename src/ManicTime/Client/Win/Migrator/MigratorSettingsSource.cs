@@ -4,10 +4,10 @@ using Oblatix.ManicTime.Shared.AppSettings;
 
 namespace ManicTime.Client.Win.Migrator
 {
-    public class MigratorSettingsSourceSource : MemorySettingsSource, IDynamicSettingsSourceUpdater
+    public class MigratorSettingsSource : MemorySettingsSource, IDynamicSettingsSourceUpdater
     {
         /// <inheritdoc />
-        public MigratorSettingsSourceSource(Oblatix.ManicTime.Shared.DynamicSettings settings) : base(settings) { }
+        public MigratorSettingsSource(Oblatix.ManicTime.Shared.DynamicSettings settings) : base(settings) { }
 
         /// <inheritdoc />
         public Task UpdateAsync(Oblatix.ManicTime.Shared.DynamicSettings settings, CancellationToken cancellationToken)
