@@ -31,12 +31,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
             {
                 // This returns null when no change log has the key, and throws if more than one
                 // matches.
-                var changeLog = (await sqlDocumentDatabase.GetAsync<ChangeLogDto>(transaction
+                return (await sqlDocumentDatabase.GetAsync<ChangeLogDto>(transaction
                     , DocumentQuery.All.WithKeys(changeLogKey)
                     , cancellationToken)
                     .ConfigureAwait(false))
                     .SingleOrDefault();
-                return changeLog;
             }
         }
 
@@ -119,7 +118,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
         
         public Task CreateChangeRowAsync(
             IDatabaseTransaction transaction,
-            string changeLogkey,
+            string changeLogKey,
             int lastSequence,
             int contentId,
             CancellationToken cancellationToken)
@@ -129,7 +128,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
                 // This updates an existing change row, the one whose LocalSequence equals
                 // lastSequence, and points it at the content. It inserts nothing, so if no row has
                 // that sequence, no row changes.
-                return transaction.UpdateScalarAsync($"update {sqlTimelineDatabaseProvider.GetChangesTable(changeLogkey)} set ContentId = @contentId where LocalSequence = @sequence"
+                return transaction.UpdateScalarAsync($"update {sqlTimelineDatabaseProvider.GetChangesTable(changeLogKey)} set ContentId = @contentId where LocalSequence = @sequence"
                     , new[]
                     {
                         DbQueryParameter.Create("sequence", lastSequence),
