@@ -246,14 +246,12 @@ internal partial class MigrationStartupService : IStartupService
 
             if (context.ChangeCount > 0)
             {
-                await ChangeLogReaderFactory.ExecuteAsync(
-                    targetCoreDatabase,
-                    transaction,
+                await transaction.UpdateScalarAsync(
                     QueryBuilder.Build(
                         StringTable.Get(19789),
                         context.Store.Key,
                         StringTable.Get(19835)),
-                    context.ChangeCount,
+                    new[] { DbQueryParameter.Create("count", context.ChangeCount) },
                     cancelToken)
                     .ConfigureAwait(false);
             }

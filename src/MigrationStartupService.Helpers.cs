@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
-using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core;
 using ManicTime.Client.Win.Migrator.Infrastructure;
 using Oblatix.ManicTime.Shared.Helpers;
 using Shared.Storage.Databases;
@@ -108,11 +107,5 @@ internal partial class MigrationStartupService
             sqlChangeLog.Id = changeLogId;
             return sqlChangeLog;
         }
-    }
-
-    private static class ChangeLogReaderFactory
-    {
-        public static Task ExecuteAsync(TargetCoreDatabase database, IDatabaseTransaction transaction, string sql, int changeCount, CancellationToken cancellationToken) =>
-            transaction.UpdateScalarAsync(sql, new[] { DbQueryParameter.Create("count", changeCount) }, cancellationToken);
     }
 }
