@@ -104,15 +104,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
                     // The column order in the SELECT decides the reader indexes used here; keep
                     // both in step when adding or moving columns.
-                    SourceTimeline timeline = new SourceTimeline()
+                    yield return new SourceTimeline()
                     {
                         Guid = (string)reader[0],
                         Name = (string)reader[1],
                         Created = (long?)reader[2],
                         Modified = (long?)reader[3]
                     };
-
-                    yield return timeline;
                 }
             }
         }
@@ -133,7 +131,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 {
                     cancellationToken.ThrowIfCancellationRequested();
 
-                    SourceTagSourceInstanceDocument document = new SourceTagSourceInstanceDocument()
+                    yield return new SourceTagSourceInstanceDocument()
                     {
                         TagSourceName = (string)reader[0],
                         IsTimerInUse = (long?)reader[1],
@@ -142,8 +140,6 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                         PromoteActiveLayerCount = (long?)reader[4],
                         SerializedObject = (string)reader[5]
                     };
-
-                    yield return document;
                 }
             }
         }
@@ -164,14 +160,12 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 {
                     cancellationToken.ThrowIfCancellationRequested();
 
-                    SourceTagSourceInstanceCacheDocument document = new SourceTagSourceInstanceCacheDocument()
+                    yield return new SourceTagSourceInstanceCacheDocument()
                     {
                         TagSourceName = (string)reader[0],
                         LayerCacheKey = (string)reader[1],
                         SerializedObject = (string)reader[2]
                     };
-
-                    yield return document;
                 }
             }
         }
@@ -192,7 +186,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 {
                     cancellationToken.ThrowIfCancellationRequested();
 
-                    SourceServer server = new SourceServer()
+                    yield return new SourceServer()
                     {
                         Guid = (string)reader[0],
                         Name = (string)reader[1],
@@ -211,8 +205,6 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                         Created = (long?)reader[14],
                         Modified = (long?)reader[15]
                     };
-
-                    yield return server;
                 }
             }
         }
@@ -233,13 +225,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 {
                     cancellationToken.ThrowIfCancellationRequested();
 
-                    SourceServerDocument serverDocument = new SourceServerDocument()
+                    yield return new SourceServerDocument()
                     {
                         ServerGuid = (string)reader[0],
                         Data = (string)reader[1]
                     };
-
-                    yield return serverDocument;
                 }
             }
         }
@@ -258,7 +248,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
                     // Uses 'as' rather than a cast, so a value that is not a boxed int, such as
                     // DBNull, becomes null instead of throwing.
-                    SourceTimelineShare timelineShare = new SourceTimelineShare()
+                    yield return new SourceTimelineShare()
                     {
                         TimelineShareId = reader[0] as int?,
                         ServerGuid = (string)reader[1],
@@ -273,8 +263,6 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                         HasTagSourceInstance = (long?)reader[10],
                         IsLocal = (long?)reader[11]
                     };
-
-                    yield return timelineShare;
                 }
             }
         }
@@ -296,13 +284,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 {
                     cancellationToken.ThrowIfCancellationRequested();
 
-                    SourceFreshBooksDailyTimeEntryPerProjectDocument document = new SourceFreshBooksDailyTimeEntryPerProjectDocument()
+                    yield return new SourceFreshBooksDailyTimeEntryPerProjectDocument()
                     {
                         ClassId = (string)reader[0],
                         Document = (string)reader[1]
                     };
-
-                    yield return document;
                 }
             }
         }
@@ -320,8 +306,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             {
                 cancellationToken.ThrowIfCancellationRequested();
 
-                var value = connection.ExecuteScalar<int?>(SelectCommand, new KeyValuePair<string, object>("Key", sequenceName));
-                return value;
+                return connection.ExecuteScalar<int?>(SelectCommand, new KeyValuePair<string, object>("Key", sequenceName));
             }
         }
 

@@ -34,8 +34,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                         var timeSheetJson = (string)row[0];
                         // A fresh settings object is created for every row, so every record is
                         // parsed with identical settings.
-                        var timeSheet = JsonConvert.DeserializeObject<SourceTimeSheet>(timeSheetJson, JsonSettingsFactory.Create());
-                        yield return timeSheet;
+                        yield return JsonConvert.DeserializeObject<SourceTimeSheet>(timeSheetJson, JsonSettingsFactory.Create());
                     }
                 }
             }
@@ -54,8 +53,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                     foreach (var row in rows)
                     {
                         var json = (string)row[0];
-                        var shortcut = JsonConvert.DeserializeObject<SourceTagShortcut>(json, JsonSettingsFactory.Create());
-                        yield return shortcut;
+                        yield return JsonConvert.DeserializeObject<SourceTagShortcut>(json, JsonSettingsFactory.Create());
                     }
                 }
             }

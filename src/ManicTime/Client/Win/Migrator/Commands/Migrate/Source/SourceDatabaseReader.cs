@@ -63,13 +63,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
                 foreach (var row in connection.ExecuteReader(sql))
                 {
-                    var item = new SourceTimeline
+                    yield return new SourceTimeline
                     {
                         ID = (int) row[0],
                         Key = (string) row[1]
                     };
-
-                    yield return item;
                 }
             }
         }
@@ -92,17 +90,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
                 foreach (var row in connection.ExecuteReader(sql))
                 {
-                    var id = (int) row[0];
-
-                    var item = new SourceFolder
+                    yield return new SourceFolder
                     {
-                        ID = id,
+                        ID = (int) row[0],
                         TimelineID = (int) row[1],
                         Name = (string) row[2],
                         Key = (string) row[3]
                     };
-                    
-                    yield return item;
                 }
             }
         }
@@ -138,17 +132,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
                 foreach (var row in connection.ExecuteReader(sql))
                 {
-                    var id = (int) row[0];
-
-                    var item = new SourceFolder
+                    yield return new SourceFolder
                     {
-                        ID = id,
+                        ID = (int) row[0],
                         TimelineID = (int) row[1],
                         Name = (string) row[2],
                         Key = (string) row[3]
                     };
-
-                    yield return item;
                 }
             }
         }
@@ -181,17 +171,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
                 foreach (var row in connection.ExecuteReader(sql))
                 {
-                    var id = (int) row[0];
-
-                    var item = new SourceFolder
+                    yield return new SourceFolder
                     {
-                        ID = id,
+                        ID = (int) row[0],
                         TimelineID = (int) row[1],
                         Name = (string) row[2],
                         Key = (string) row[3]
                     };
-
-                    yield return item;
                 }
             }
         }
@@ -224,16 +210,12 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
                 foreach (var row in connection.ExecuteReader(sql))
                 {
-                    var id = (int) row[0];
-
-                    var item = new SourceGroup
+                    yield return new SourceGroup
                     {
-                        ID = id,
+                        ID = (int) row[0],
                         Name = (string) row[1],
                         Key = (string) row[2]
                     };
-
-                    yield return item;
                 }
             }
         }
@@ -266,16 +248,12 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
                 foreach (var row in connection.ExecuteReader(sql))
                 {
-                    var id = (int) row[0];
-
-                    var item = new SourceGroup
+                    yield return new SourceGroup
                     {
-                        ID = id,
+                        ID = (int) row[0],
                         Name = (string) row[1],
                         Key = (string) row[2]
                     };
-
-                    yield return item;
                 }
             }
         }
@@ -408,7 +386,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                     var startTimeUtc = (long) row["StartTimeUtc"];
                     var endTimeUtc = (long) row["EndTimeUtc"];
 
-                    var item = new SourceActivity
+                    yield return new SourceActivity
                     {
                         ID = (int) row["ID"],
                         TimelineID = (int) row["TimelineID"],
@@ -420,8 +398,6 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                         GroupID = (int?) row["GroupID"],
                         Comment = (string) row["Comment"]
                     };
-
-                    yield return item;
                 }
 
                 // This check is reached only if the caller enumerates every row. A caller that
@@ -455,15 +431,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 var reader = connection.ExecuteReader(sql);
                 foreach (var dr in reader)
                 {
-                    var item = new SourceDbGroupStatistics
+                    yield return new SourceDbGroupStatistics
                     {
                         Name = (string) dr["Name"],
                         GroupId = (int) dr["GroupId"],
                         Value = (long) dr["Value"],
                         Denied = (bool) dr["Denied"]
                     };
-
-                    yield return item;
                 }
 
                 // As with activities, this check runs only when the reader is fully drained.
@@ -485,14 +459,12 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 var reader = connection.ExecuteReader(sql);
                 foreach (var dr in reader)
                 {
-                    var item = new SourceDbTopStatistics
+                    yield return new SourceDbTopStatistics
                     {
                         Key = (string) dr["Key"],
                         Title = (string) dr["Title"],
                         Index = (int) dr["Index"]
                     };
-
-                    yield return item;
                 }
 
                 cancellationToken.ThrowIfCancellationRequested();
@@ -509,12 +481,10 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 var reader = connection.ExecuteReader(sql);
                 foreach (var dr in reader)
                 {
-                    var item = new SourceDbGroupStatisticsGroup
+                    yield return new SourceDbGroupStatisticsGroup
                     {
                         Name = (string) dr["Name"],
                     };
-
-                    yield return item;
                 }
 
                 cancellationToken.ThrowIfCancellationRequested();
@@ -531,15 +501,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 var reader = connection.ExecuteReader(sql);
                 foreach (var dr in reader)
                 {
-                    var item = new SourceDbStatistics
+                    yield return new SourceDbStatistics
                     {
                         Key = (string) dr["Key"],
                         Title = (string) dr["Title"],
                         Group = (string) dr["Group"],
                         Index = (int) dr["Index"]
                     };
-
-                    yield return item;
                 }
 
                 cancellationToken.ThrowIfCancellationRequested();
@@ -556,14 +524,12 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 var reader = connection.ExecuteReader(sql);
                 foreach (var dr in reader)
                 {
-                    var item = new SourceDbStatisticsGroup
+                    yield return new SourceDbStatisticsGroup
                     {
                         Name = (string) dr["Name"],
                         Title = (string) dr["Title"],
                         Index = (int) dr["Index"]
                     };
-
-                    yield return item;
                 }
 
                 cancellationToken.ThrowIfCancellationRequested();
@@ -584,7 +550,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 var reader = connection.ExecuteReader(sql);
                 foreach (var dr in reader)
                 {
-                    var item = new SourceTimeSheet()
+                    yield return new SourceTimeSheet()
                     {
                         TimesheetKey = (string) dr["TimesheetKey"],
                         StartTime = (DateTime) dr["StartTime"],
@@ -595,8 +561,6 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                         IsActive = (bool) dr["IsActive"],
                         IsGrayed = (bool) dr["IsGrayed"]
                     };
-
-                    yield return item;
                 }
 
                 cancellationToken.ThrowIfCancellationRequested();
@@ -616,7 +580,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 var reader = connection.ExecuteReader(sql);
                 foreach (var row in reader)
                 {
-                    var item = new SourceTagShortcut()
+                    yield return new SourceTagShortcut()
                     {
                         Id = (int) row["ID"],
                         KeyboardShortcutKey = (string) row["KeyboardShortcutKey"],
@@ -626,8 +590,6 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                         PinnedOrderIndex = (int?) row["PinnedOrderIndex"],
                         LastUsageTimeUtc = (DateTime?) row["LastUsageTimeUtc"],
                     };
-
-                    yield return item;
                 }
 
                 cancellationToken.ThrowIfCancellationRequested();
