@@ -70,7 +70,7 @@ internal partial class MigrationStartupService : IStartupService
             var activityIdMap = new Dictionary<string, int>();
             var countMap = new Dictionary<string, int>();
             context.ChangeCount = 0;
-            context.bytesWritten = 0;
+            context.BytesWritten = 0;
             context.EntityKeys = new List<EntityKeyItem>();
             Action<Change> changeAction = context.EnqueueChange;
 

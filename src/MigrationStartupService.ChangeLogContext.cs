@@ -81,8 +81,6 @@ internal partial class MigrationStartupService : IStartupService
         public IDatabaseTransaction Transaction;
 
         public CancellationToken CancelToken;
-
-        public MigrationRequest() { }
     }
 
     internal sealed class ChangeLogMigrationContext
@@ -95,15 +93,13 @@ internal partial class MigrationStartupService : IStartupService
 
         public SqlChangeLog Store;
 
-        public int bytesWritten;
+        public int BytesWritten;
 
         public Action<long> ProgressCallback;
 
         public MigrationRequest Context;
 
         public Func<Task> Flush;
-
-        public ChangeLogMigrationContext() { }
 
         /// <summary>
         /// Context must be set before this is called, since the entity key is resolved from
@@ -133,13 +129,13 @@ internal partial class MigrationStartupService : IStartupService
                         Context.CancelToken)
                     .ConfigureAwait(false);
                 // The returned tuple replaces ChangeCount and its other value is added to
-                // bytesWritten, so the count reflects what the update reports and the byte total
+                // BytesWritten, so the count reflects what the update reports and the byte total
                 // keeps growing across calls.
                 ChangeCount = result.Item1;
-                bytesWritten += result.Item2;
+                BytesWritten += result.Item2;
                 // Progress is reported with the running byte total, not the amount from this call
                 // alone.
-                ProgressCallback(bytesWritten);
+                ProgressCallback(BytesWritten);
             }
         }
     }

@@ -12,7 +12,6 @@ class Program
 
     static int Main(string[] args)
     {
-        int exitCode;
         var cts = new CancellationTokenSource();
 
         // Must be hooked before StartApp runs, or the first use of the SqlServerCe library would
@@ -30,7 +29,7 @@ class Program
 
         // Blocking on Result is acceptable here because a console Main has no synchronization
         // context to deadlock on.
-        exitCode = ApplicationConfigurator.StartApp(args, cts.Token).Result;
+        var exitCode = ApplicationConfigurator.StartApp(args, cts.Token).Result;
 
         if (!_cancelled)
             return exitCode;
