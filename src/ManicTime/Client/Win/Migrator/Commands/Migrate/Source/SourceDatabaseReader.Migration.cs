@@ -22,7 +22,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
         public IEnumerable<SourceTimeline> GetSourceTimelines(CancellationToken cancellationToken)
         {
-            using (var connection = CreateConnection(cancellationToken))
+            using (var connection = OpenConnection(cancellationToken))
             {
                 cancellationToken.ThrowIfCancellationRequested();
 
@@ -42,7 +42,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         /// </summary>
         public IEnumerable<SourceActivity> GetSourceActivities(int timelineId, CancellationToken cancellationToken)
         {
-            using (var connection = CreateConnection(cancellationToken))
+            using (var connection = OpenConnection(cancellationToken))
             {
                 cancellationToken.ThrowIfCancellationRequested();
 
@@ -68,7 +68,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         /// </summary>
         public IEnumerable<SourceFolder> GetSourceFolders(string[] keyHashes, CancellationToken cancellationToken)
         {
-            using (var connection = CreateConnection(cancellationToken))
+            using (var connection = OpenConnection(cancellationToken))
             {
                 cancellationToken.ThrowIfCancellationRequested();
 
@@ -93,7 +93,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
         private IEnumerable<SourceGroup> ReadSourceGroups(string condition, KeyValuePair<string, object>[] parameters, CancellationToken cancellationToken)
         {
-            using (var connection = CreateConnection(cancellationToken))
+            using (var connection = OpenConnection(cancellationToken))
             {
                 cancellationToken.ThrowIfCancellationRequested();
 
